@@ -1,0 +1,41 @@
+using UnityEngine;
+
+public class FBMenuPermissionsFriendsOff : MonoBehaviour {
+
+	private Phases prevPhase;
+	
+	void OnEnable() {
+		InterfaceController.OnRotateSecond += SetOrientScreen;
+	}
+	
+	void OnDisable() {
+		InterfaceController.OnRotateSecond -= SetOrientScreen;
+	}
+	
+	void SetOrientScreen() {
+		Base.SetMenuOrientScreen(gameObject);
+	}
+	
+	// Use this for initialization
+	void Start () {
+		SetOrientScreen();
+		prevPhase = Base.GamePhase;
+		Base.GamePhase = Phases.FBInviteFriends;
+    }
+    // Update is called once per frame
+    void Update() {
+
+        if (BaseController.touchEventBeganByObject(gameObject, "b_close")) {			
+			Base.GamePhase = prevPhase;
+			Base.SubGamePhase = SubPhases.None;
+			Destroy(gameObject);
+		}
+		
+		if (BaseController.touchEventBeganByObject(gameObject, "b_connect")) {
+			Base.sendMessageToObject("InterfaceController", "CallFBReAskPermissions");
+			Base.GamePhase = prevPhase;
+			Base.SubGamePhase = SubPhases.None;
+			Destroy(gameObject);
+		}
+	}
+}

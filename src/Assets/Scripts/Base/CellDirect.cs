@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public enum CellDirect
+{
+	CellUp,
+	CellDown,
+	CellLeft,
+	CellRight,
+	CellUpLeft,
+	CellUpRight,
+	CellDownLeft,
+	CellDownRight
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum MatchMode
+{
+	Exists,
+	Search,
+	Separate
+}

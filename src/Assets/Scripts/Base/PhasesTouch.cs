@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum PhasesTouch
+{
+	Began,
+	Ended,
+	Moved
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum RoundType {Simple, Boss, Scores, Sand, Crystal}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum SubPhases
+{
+	None,
+	Start,
+	Step1,
+	Step2,
+	Step3,
+	End
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct Tasks
+{
+	public GameObject task;
+	public int count;
+}

@@ -1,0 +1,74 @@
+using UnityEngine;
+
+public class ChipVDin : ChipSimple {
+
+	public GameObject splash;
+	bool active_splash;	
+	public bool active_din = true;
+	public bool active_tail = true;	
+	
+	public override void DeleteChip(GameObject obj){	
+		if (obj!=this.gameObject || obj==null){
+			if (!active_splash){		
+													
+				GameObject chip_splash = Instantiate(splash, gameObject.transform.position, Quaternion.identity) as GameObject;				
+				chip_splash.transform.parent = gameObject.transform;
+				
+				if (currentRound==null){
+					currentRound = Base.currentRound();	
+				}
+				int cell1 = currentRound.CellXY(gameObject.transform.position);				
+				GameObject ch1 = currentRound.cells[cell1].curObjLayers[2];
+				if (ch1!=null){					
+					ch1.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
+				}
+				AddDelay();								
+				currentRound.cells[cell1].curObjLayers[1] = null;
+				
+				GameObject ch2 = currentRound.cells[cell1].curObjLayers[0];
+				if (ch2!=null){					
+					ch2.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
+				}				
+				
+				active_splash = true;
+				
+				
+				Base.hudTarget().AddScore(20);
+				
+				Invoke("DestroyChip",1.0f);
+				
+			}						
+		}
+	}
+	
+	public override void SilentDeleteChip(GameObject obj){
+		if (obj!=this.gameObject || obj==null){
+			int cell1 = currentRound.CellXY(gameObject.transform.position);
+			GameObject ch1 = currentRound.cells[cell1].curObjLayers[2];
+			if (ch1!=null){
+				ch1.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
+			}
+			AddDelay();					
+			currentRound.cells[cell1].curObjLayers[1] = null;
+			
+			GameObject ch2 = currentRound.cells[cell1].curObjLayers[0];
+			if (ch2!=null){					
+				ch2.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
+			}							
+				
+			GetComponent<Animation>().Play("delete_scale");
+			Invoke("DestroyChip",0.5f);		
+		}
+	}
+	
+	void FixedUpdate() {
+	 if (active_splash){		 	   
+	   rigidbody.AddForce(Vector3.down*30);
+	 }
+	}
+	
+	public override void RandomRotate(){
+		
+	}
+	
+}

@@ -1,0 +1,73 @@
+using UnityEngine;
+
+public class ChipWood : MonoBehaviour {
+	
+	Round currentRound;
+	HudTarget hudtarget;
+	
+	public GameObject chipexit;
+	
+	void Start () {
+		currentRound = Base.currentRound();
+		hudtarget = Base.hudTarget();
+	}
+	  
+    // delete from array
+	public void DeleteChip(GameObject obj){
+		
+		if (hudtarget==null){
+			hudtarget = Base.hudTarget();
+		}
+		
+		AddDelay();	
+		
+		int num_task = currentRound.ChipInTasks(TypeChip.ChipWood,0);
+		int cc = 0;
+		if (num_task>=0){
+			cc = 100;
+			hudtarget.tasks[num_task].GetComponent<ChipTask>().AddCount(1);
+		}
+		else{
+			cc = 50;
+		}
+		hudtarget.AddScore(1*cc);
+				
+		int cell1 = currentRound.CellXY(gameObject.transform.position);		
+		
+		Vector3 poschip = new Vector3(currentRound.CellX(cell1),currentRound.CellY(cell1),Base.zLayer(1)+0.05f);
+		
+		SpriteRenderer sr = Base.getChildObjectByName(gameObject,"sprite").GetComponent<SpriteRenderer>();		
+		sr.renderer.enabled = false;
+		
+		if (chipexit!=null){
+			Instantiate(chipexit,poschip,Quaternion.identity);
+		}
+		
+		currentRound.cells[cell1].curObjLayers[0] = null;
+		Base.hudTarget().AddScore(1000);
+		Invoke("DestroyChip",0.2f);
+				
+	}
+		
+	public void DestroyChip(){		
+		RemoveDelay();	
+		Destroy(gameObject);
+	}
+	
+	public void AddDelay(){
+		if (currentRound==null){
+			currentRound = Base.currentRound();	
+		}
+		if (!currentRound.animdelay.Contains(gameObject)) {
+			currentRound.animdelay.Add(gameObject);
+		}	
+	}
+	
+	public void RemoveDelay(){
+		if (currentRound==null){
+			currentRound = Base.currentRound();	
+		}
+		currentRound.animdelay.Remove(gameObject);
+	}
+	
+}

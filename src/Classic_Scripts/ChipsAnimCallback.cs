@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ChipsAnimCallback : MonoBehaviour {
+	
+	public void resetState()
+	{	
+		GetComponent<Animator>().SetInteger("StateChip",0);		
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MapCloud : MonoBehaviour {
+	
+	public void CloudOut () {
+		gameObject.GetComponent<Animator>().SetInteger("State", 1);
+	}
+	
+	private void CloudOutEnd () {
+		Destroy(gameObject);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ChipLine : MonoBehaviour {
+
+	public int subtypeChip;
+	public int cellcur;
+    
+}

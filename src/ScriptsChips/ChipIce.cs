@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class ChipIce : MonoBehaviour {
+
+	public bool isMovableChip=false;
+	public GameObject crackparticle;
+	private Round currentRound;
+
+
+	void Start(){
+		currentRound = GameObject.FindGameObjectWithTag("round").GetComponent<Round>();
+	}
+
+	public void DeleteChip() {
+        Instantiate(crackparticle, this.gameObject.transform.position, Quaternion.identity);
+        int cell = currentRound.CellXY(gameObject.transform.position);
+        currentRound.cells[cell].curObjLayers[2] = null;
+		Base.playSound(GameObject.Find("sound_icecrack"));
+        Destroy(gameObject);
+    }
+}
