@@ -709,7 +709,6 @@ public partial class SetLevel {
 		box.Clear();
 		hard.Clear();
 		
-		setLevelMap(round);
 		initTaskNumCur();
 		setGridsAndMoves();
 		movesCur = 0; 

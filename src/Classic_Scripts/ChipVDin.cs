@@ -4,8 +4,6 @@ public class ChipVDin : ChipSimple {
 
 	public GameObject splash;
 	bool active_splash;	
-	public bool active_din = true;
-	public bool active_tail = true;	
 	
 	public override void DeleteChip(GameObject obj){	
 		if (obj!=this.gameObject || obj==null){

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ChipWood : MonoBehaviour {
+public class ChipWood : ChipBehaviour {
 	
 	Round currentRound;
 	HudTarget hudtarget;
@@ -13,7 +13,7 @@ public class ChipWood : MonoBehaviour {
 	}
 	  
     // delete from array
-	public void DeleteChip(GameObject obj){
+	public override void DeleteChip(GameObject obj){
 		
 		if (hudtarget==null){
 			hudtarget = Base.hudTarget();

@@ -4,8 +4,6 @@ public class ChipHDin : ChipSimple {
 
     public GameObject splash;
     private bool active_splash=false;
-    public bool active_din = true;
-    public bool active_tail = true;
     
     public override void DeleteChip(GameObject obj) {
         if(obj!=this.gameObject || obj==null){

@@ -1,8 +1,7 @@
 using UnityEngine;
 
-public class ChipCannon : MonoBehaviour {
+public class ChipCannon : ChipBehaviour {
     
-	public bool isMovableChip=false;
 	public GameObject bullet;
 	public CellDirect direct;
 

@@ -1,11 +1,13 @@
 using System;
 using UnityEngine;
 
-public class ChipCross : MonoBehaviour {
+public class ChipCross : ChipBehaviour {
 
-    [NonSerialized]
-    public Combination combo;
     public GameObject splash;
+
+	public override void DeleteChip(GameObject obj) {
+		ActivateCross(obj);
+	}
 
 	public void ActivateCross(GameObject obj) {
 		Round currentRound = GameObject.FindGameObjectWithTag ("round").GetComponent<Round> ();

@@ -1,10 +1,9 @@
 using System;
 using UnityEngine;
 
-public class ChipHard : MonoBehaviour {
+public class ChipHard : ChipBehaviour {
 
 	public int subtypeChip;
-    public bool isMovableChip=false;
     public GameObject chipnext;
     public GameObject crackparticle;
 
@@ -75,7 +74,7 @@ public class ChipHard : MonoBehaviour {
         speed = chipSpeed;
         isMoving = 2;
     }
-    public void DeleteChip() {
+    public override void DeleteChip(GameObject obj) {
     	currentRound = GameObject.FindGameObjectWithTag("round").GetComponent<Round>();
 		hudtarget = GameObject.Find("Hud_target").GetComponent<HudTarget>();
 		numtask = currentRound.ChipInTasks (TypeChip.ChipHard, subtypeChip);
@@ -118,7 +117,7 @@ public class ChipHard : MonoBehaviour {
         Destroy(gameObject);
     }
     
-    public void ActivateBooster(int num_booster) {
+    public override void ActivateBooster(int num_booster) {
         int cellcur = currentRound.CellXY(this.gameObject.transform.position);
         if(num_booster==1 || num_booster==3 || num_booster==4) {
             GameObject bonus =currentRound.cells[cellcur].curObjLayers[0];

@@ -1,8 +1,7 @@
 using UnityEngine;
 
-public class ChipIce : MonoBehaviour {
+public class ChipIce : ChipBehaviour {
 
-	public bool isMovableChip=false;
 	public GameObject crackparticle;
 	private Round currentRound;
 
@@ -11,7 +10,7 @@ public class ChipIce : MonoBehaviour {
 		currentRound = GameObject.FindGameObjectWithTag("round").GetComponent<Round>();
 	}
 
-	public void DeleteChip() {
+	public override void DeleteChip(GameObject obj) {
         Instantiate(crackparticle, this.gameObject.transform.position, Quaternion.identity);
         int cell = currentRound.CellXY(gameObject.transform.position);
         currentRound.cells[cell].curObjLayers[2] = null;

@@ -1,13 +1,15 @@
 using System;
 using UnityEngine;
 
-public class ChipPlus : MonoBehaviour {
+public class ChipPlus : ChipBehaviour {
     
     public GameObject particle;
 
-    [NonSerialized]
-    public Combination combo;
     
+	public override void DeleteChip(GameObject obj) {
+		ActivatePlus(obj);
+	}
+
 	public void ActivatePlus(GameObject obj){
 		Round currentRound = GameObject.FindGameObjectWithTag("round").GetComponent<Round>();
 		int cell = currentRound.CellXY (this.transform.position);

@@ -1,13 +1,15 @@
 using System;
 using UnityEngine;
 
-public class ChipRainbow : MonoBehaviour {
+public class ChipRainbow : ChipBehaviour {
     
     public GameObject particle;
 
-    [NonSerialized]
-    public Combination combo;
     
+	public override void DeleteChip(GameObject obj) {
+		ActivateRainbow(obj);
+	}
+
 	public void ActivateRainbow(GameObject obj){
 		Round currentRound = GameObject.FindGameObjectWithTag("round").GetComponent<Round>();
 		int cell = currentRound.CellXY (this.transform.position);

@@ -9,5 +9,6 @@ public enum CellDirect
 	CellUpLeft,
 	CellUpRight,
 	CellDownLeft,
-	CellDownRight
+	CellDownRight,
+	CellTop = CellUp
 }

@@ -24,5 +24,6 @@ public enum TypeChip
 	ChipBamboo,
 	ChipStone,
 	ChipBottle,
-	None
+	None,
+	ChipNormal = ChipSimple
 }

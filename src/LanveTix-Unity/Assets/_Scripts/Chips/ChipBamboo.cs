@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ChipBamboo : MonoBehaviour {
+public class ChipBamboo : ChipBehaviour {
 
     public GameObject chipnext;
 
@@ -14,7 +14,7 @@ public class ChipBamboo : MonoBehaviour {
         currentRound = Base.currentRound();
     }
 
-    public void DeleteChip(GameObject obj)
+    public override void DeleteChip(GameObject obj)
     {
         AddDelay();
         int cell = currentRound.CellXY(gameObject.transform.position);
