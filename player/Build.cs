@@ -95,10 +95,20 @@ namespace Player
 			return clip;
 		}
 
-		// legacy Animation with named clips; the first is the default one played by Play()
+		// a clip that grows its object from nothing to full size (the stars)
+		public static AnimationClip Grow(string name, float length)
+		{
+			AnimationClip c = Clip(name, length);
+			foreach (string axis in new[] { "x", "y", "z" }) c.SetCurve("", typeof(Transform), "localScale." + axis, AnimationCurve.Linear(0, 0, length, 1));
+			return c;
+		}
+
+		// legacy Animation with named clips; the first is the default one played by Play(); the scripts play them
+		// (playAutomatically off, as those prefabs have it)
 		public static Animation Anim(GameObject g, params AnimationClip[] clips)
 		{
 			Animation a = g.AddComponent<Animation>();
+			a.playAutomatically = false;
 			foreach (AnimationClip c in clips) a.AddClip(c, c.name);
 			return a;
 		}

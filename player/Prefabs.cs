@@ -135,7 +135,10 @@ namespace Player
 			GameObject complete = Menu<MenuComplete>("m_complete", null, "txt title=Level complete!", "txt textLevel", "txt text_score",
 				"spr star1@-1,2.6", "spr star2@0,2.8", "spr star3@1,2.6", "btn b_close", "btn b_replay", "btn b_next", "obj m_menu_toplist@0,-3");
 			foreach (string s in new[] { "star1", "star2", "star3" })
-				B.Anim(complete.transform.Find(s).gameObject, B.Clip("star", 0.5f));
+			{
+				B.Anim(complete.transform.Find(s).gameObject, B.Grow("star", 0.5f));
+				complete.transform.Find(s).localScale = Vector3.zero;	// shown by its clip
+			}
 			SetTopLists(complete.GetComponent<MenuComplete>(), toff, ton, tperm);
 
 			var failedSpec = new List<string> { "txt title=Level failed", "txt textLevel", "btn b_close", "btn b_reply", "obj m_menu_toplist@0,-3" };
@@ -158,7 +161,7 @@ namespace Player
 				"spr b_sound_off/bb_redline", "spr b_music_off/bb_redline");
 			Menu<MenuRateUs>("m_rate_us", null, "txt title=Rate us", "btn b_close", "btn b_rateus");
 			Menu<MenuLocation>("m_location", "m_location", "txt title=New location", "btn b_close", "btn b_buy", "txt b_buy/price=12", "btn b_askfriends", "btn b_search",
-				"obj button_search@0,-3", "spr button_search/back_button", "txt button_search/text=Search",
+				"spr b_search/back_button", "txt b_search/text=Search",
 				"obj m_location@0,0.3", "txt m_location/textTime", "txt m_location/textRecharge",
 				"obj key1@-1.5,1.5", "obj key2@0,1.5", "obj key3@1.5,1.5");
 			foreach (string k in new[] { "key1", "key2", "key3" })
@@ -177,10 +180,10 @@ namespace Player
 			foreach (PlaceData c in data.map.chests)
 				Menu<MenuChestBooster>("m_chest_booster" + c.number, null, "txt title=Chest " + c.number, "btn b_ok");
 
-			// Facebook menus
+			// Facebook menus (the ok of connected/disconnected clear of the buttons of the menu they open over: settings)
 			Menu<FBMenuConnecting>("m_connecting", "m_connecting", "txt title=Connecting...");
-			Menu<FBMenuConnected>("m_connected", null, "txt title=Connected", "btn b_ok");
-			Menu<FBMenuDisconnected>("m_disconnected", null, "txt title=Not connected", "btn b_ok");
+			Menu<FBMenuConnected>("m_connected", null, "txt title=Connected", "btn b_ok@0,1.5");
+			Menu<FBMenuDisconnected>("m_disconnected", null, "txt title=Not connected", "btn b_ok@0,1.5");
 			GameObject frow = Row("fb_friend_row"); B.Add<FBFriendRow>(frow);
 			string[] friends = { "btn b_close", "btn b_send", "btn b_select_all", "spr b_select_all/b_checkbox_on", "obj rows_pivot@-2,2" };
 			Menu<FBMenuInviteFriends>("m_invite", null, With(friends, "txt title=Invite friends", "txt earned_count=0", "obj random_portrait1@-1,3", "obj random_portrait2@0,3", "obj random_portrait3@1,3"))
@@ -225,12 +228,12 @@ namespace Player
 
 		void Tag(string menu, string child, string tag) { all[menu].transform.Find(child).gameObject.tag = tag; }
 
-		// a friend row: portrait, name, score, number, box button, check boxes
+		// a friend row: portrait, name, score, number, box button, check boxes, all inside the row's collider
 		GameObject Row(string name)
 		{
 			GameObject r = Root(name);
 			B.Box(r, 1.8f, 0.5f);
-			Children(r, "mesh portrait", "txt name", "txt scores", "txt number", "spr b_box", "spr b_checkbox_on", "spr coins_check");
+			Children(r, "mesh portrait@-0.6,0", "txt name@0,0.1", "txt scores@0,-0.15", "txt number@-0.85,0", "spr b_box@0.7,0", "spr b_checkbox_on@0.7,0", "spr coins_check@0.35,0");
 			B.Box(r.transform.Find("b_box").gameObject, 0.5f, 0.5f);
 			return r;
 		}
@@ -239,7 +242,7 @@ namespace Player
 		{
 			GameObject r = Root(name);
 			B.Box(r, 1.8f, 0.5f);
-			Children(r, "mesh portrait", "txt name", "spr bb_heart");
+			Children(r, "mesh portrait@-0.6,0", "txt name@0,0", "spr bb_heart@0.7,0");
 			B.Add<FBMessageRow>(r);
 			return r;
 		}
@@ -342,13 +345,32 @@ namespace Player
 			ChipRainbowParticle rp = B.Add<ChipRainbowParticle>(rainfx); rp.chipSpeed = 0.5f; rp.chipAcelerate = 0.3f;
 			Chip<ChipPlus>("plus", TypeChip.ChipPlus, false).particle = plusfx;
 			Chip<ChipRainbow>("rainbow", TypeChip.ChipRainbow, false).particle = rainfx;
-			Chip<ChipCross>("cross", TypeChip.ChipCross, false).splash = Fx("cross_splash");
+			Chip<ChipCross>("cross", TypeChip.ChipCross, false).splash = CrossSplash();
 
 			// the particle of mania time (GameController.movesparticle): turns a fruit into a din
 			GameObject moves = Root("moves_particle");
 			B.Spr("sprite", moves);
 			ChipRainbowParticle mp = B.Add<ChipRainbowParticle>(moves);
 			mp.chipSpeed = 0.5f; mp.chipAcelerate = 0.3f; mp.action = "create_din";
+			B.Add<ChipBehaviour>(moves);	// Round marks the target cell's layer 0 with this prefab while it flies
+
+			// wrapped fruit (a fruit in a chain; booster 1 unwraps it) and cannons that shoot after each move
+			for (int i = 0; i < 6; i++)
+			{
+				ChipWrap w = Chip<ChipWrap>("wrap" + (i + 1), TypeChip.ChipWrap);
+				w.subtypeChip = i + 1; w.chipnext = all[Fruits[i]]; w.particle = fruitfx;
+			}
+			GameObject bullet = Root("bullet");
+			B.Spr("sprite", bullet);
+			B.Box(bullet, 0.2f, 0.2f, true);
+			bullet.AddComponent<Rigidbody>();
+			B.Add<ChipBullet>(bullet).blastparticle = Fx("bullet_blast");
+			B.Add<RemoveObjectDelay>(bullet).timeRemove = 3f;
+			foreach (CellDirect d in new[] { CellDirect.CellUp, CellDirect.CellDown, CellDirect.CellLeft, CellDirect.CellRight })
+			{
+				ChipCannon c = Chip<ChipCannon>("cannon_" + d.ToString().Substring(4).ToLower(), TypeChip.ChipCannon, false);
+				c.bullet = bullet; c.direct = d;
+			}
 
 			// walls between cells: full, then cracked, then gone
 			WallChip("wallH_crack", null); WallChip("wallV_crack", null);
@@ -361,6 +383,20 @@ namespace Player
 			TaskIcon("task_wood", TypeChip.ChipWood, 0);
 			TaskIcon("task_bamboo", TypeChip.ChipBamboo, 0);
 			TaskIcon("task_hard", TypeChip.ChipHard, 4);
+		}
+
+		// the cross's splash: its row and column bars ("cross_splash", kinematic) crack the walls they meet (ChipWall);
+		// the chips there are taken by ActivateCross itself, so the splash's own tail is off for them (ChipSimple)
+		GameObject CrossSplash()
+		{
+			GameObject g = Fx("cross_splash");
+			ChipBehaviour cb = B.Add<ChipBehaviour>(g);
+			cb.active_tail = false; cb.active_din = false;
+			g.AddComponent<Rigidbody>().isKinematic = true;
+			GameObject bars = B.Obj("bars", g);
+			B.Box(B.Obj("cross_splash_row", bars), 20f, 0.3f, true);
+			B.Box(B.Obj("cross_splash_column", bars), 0.3f, 20f, true);
+			return g;
 		}
 
 		ChipHard Hard(string name, int sub, GameObject next, GameObject crack, TypeChip type)
@@ -463,7 +499,7 @@ namespace Player
 		{
 			GameObject g = Root(name);
 			B.Spr("sprite", g);
-			B.Anim(g, clip);
+			B.Anim(g, clip).playAutomatically = true;	// each state's clip plays when it appears
 			B.Add<CharacterDragon>(g);
 		}
 

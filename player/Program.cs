@@ -14,7 +14,8 @@ namespace Player
 		static bool auto = true;
 
 		const string Help = @"commands:
-  tap NAME             touch down and up on the object NAME (its collider); in a round, NAME may be a cell like c4
+  tap NAME             touch down and up on the object NAME (its collider); in a round, NAME may be a cell like c4;
+                       or a shown text (a friend's name in a list): the row or button holding it
   chain C1 C2 C3 ...   touch the first board cell, move through the others, release (cells: column letter + row
                        number from the bottom, as the board is printed)
   drag X1 Y1 X2 Y2     drag across the screen, in pixels from the bottom-left (the screen is 720x1280)
@@ -43,6 +44,7 @@ namespace Player
 				}
 			}
 			Scenes.Install(levels);
+			GameServer.GServ.Register();
 			Host.LoadScene("Load");
 			Host.Run(1f);
 			Console.Write(ScreenText.Render());
@@ -84,6 +86,7 @@ namespace Player
 				case "tap":
 					if (!Tap(string.Join(" ", w.Skip(1)))) return true;
 					Host.Run(1f);
+					if (Cell(string.Join(" ", w.Skip(1))) != null) Settle();	// a booster used on a cell: until the round waits again
 					break;
 				case "chain":
 					if (!Chain(w.Skip(1).ToArray())) return true;
@@ -132,6 +135,14 @@ namespace Player
 				Collider c = g.GetComponent<Collider>() ?? g.GetComponentsInChildren<Collider>().FirstOrDefault();
 				if (c != null || col == null) { best = g; col = c; }
 			}
+			if (best == null)	// a shown text: the button or row that holds it
+				foreach (GameObject g in Host.Objects)
+				{
+					TextMesh tm = g.GetComponent<TextMesh>();
+					if (tm == null || !g.activeInHierarchy || tm.text != name) continue;
+					for (Transform t = g.transform; t != null; t = t.parent)
+						if (t.GetComponent<Collider>() != null) { best = t.gameObject; col = t.GetComponent<Collider>(); break; }
+				}
 			if (best == null) return null;
 			Vector3 world = col != null ? col.bounds.center : best.transform.position;
 			return UnityEngine.Camera.main.WorldToScreenPoint(world);

@@ -21,6 +21,13 @@ namespace Player
 			P = null;
 			Host.Scenes = new[] { "Load", "Menu", "Round" };
 			Host.BuildScene = Build;
+			// the atlases in Resources that scripts take sprites from by name (Base.getSpriteFromAtlas)
+			foreach (string a in new[] { "atlas_menu01 b_close", "atlas_menu02 fb_heart_off map_door map_round_active map_round_off map_round_on",
+				"atlas_menu03 map_round_active_boss map_round_off_boss map_round_on_boss hud_cloud_boss", "atlas_animations chest_open" })
+			{
+				string[] w = a.Split(' ');
+				for (int i = 1; i < w.Length; i++) Host.AddResource(w[0], B.Blank(w[i]));
+			}
 		}
 
 		static void Build(string scene)
@@ -98,8 +105,8 @@ namespace Player
 			B.Add<GoogleAnalyticsV3>(B.Obj("GAv3", an));
 			B.Add<PushNotificationsAndroid>(B.Obj("PushController", null));
 			B.Add<AdsController>(B.Obj("AdsGameController", null)).ourads = P["m_ads_our"];
-			B.Add<StoreController>(B.Obj("StoreController", null));
-			B.Add<AdMob>(B.Obj("AdMob", null));
+			B.Add<StoreController>(B.Obj("StoreController", null)).coins = new[] { 10, 25, 60, 150 };
+			B.Add<AdMob>(B.Obj("AdMob", null)).adUnitId = "ca-app-pub-3940256099942544/1033173712";
 			return g;
 		}
 
@@ -198,7 +205,7 @@ namespace Player
 				GameObject g = B.Spr("level" + r.level, rounds, r.position[0], r.position[1]);
 				B.Box(g, 1f, 1f);
 				B.Txt("number", g, r.level.ToString(), 0, 0, -0.1f);
-				for (int i = 1; i <= 3; i++) B.Anim(B.Spr("round_star" + i, g, -0.4f + 0.4f * (i - 1), 0.55f, -0.1f), B.Clip("round_star", 0.5f));
+				for (int i = 1; i <= 3; i++) B.Anim(B.Spr("round_star" + i, g, -0.4f + 0.4f * (i - 1), 0.55f, -0.1f), B.Grow("round_star", 0.5f));
 				B.Add<MapRound>(g).numRound = r.level;
 			}
 
@@ -206,14 +213,16 @@ namespace Player
 			GameObject top = B.Obj("hud_top_right", cam, 1.8f, 5.6f, 8);
 			HudMap hm = B.Add<HudMap>(top);
 			hm.posX = 80; hm.posY = 93;
-			Prefabs.Children(top, "btn b_settings@0,0", "btn b_mail@-1.6,0", "btn b_invitefriends@0,-0.9", "btn b_sendlives@-1.6,-0.9", "btn b_watchvideo@0,-1.8",
-				"spr mail_num@-1.2,0.3", "txt mail_text@-1.2,0.3");
+			Prefabs.Children(top, "btn b_settings@0,0", "btn b_mail@-1.6,-1.8", "btn b_invitefriends@0,-0.9", "btn b_sendlives@-1.6,-0.9", "btn b_watchvideo@0,-1.8",
+				"spr mail_num@-1.2,-1.5", "txt mail_text@-1.2,-1.5");
 			GameObject en = B.Obj("HudMapEnergy", cam, -2.4f, 5.6f, 8);
 			Prefabs.Children(en, "txt textEnergy@0,0", "txt textTimerEnergy@0,-0.4", "btn b_map_plus_lives@0.8,0");
 			B.Add<HudMapEnergy>(en);
+			HudMap he = B.Add<HudMap>(en); he.posX = 17; he.posY = 93;	// kept in the screen's top left at each turn
 			GameObject co = B.Obj("HudMapCoins", cam, -0.4f, 5.6f, 8);
 			Prefabs.Children(co, "txt textCoins@0,0", "btn b_map_plus_coins@0.8,0");
 			B.Add<HudMapCoins>(co);
+			HudMap hc = B.Add<HudMap>(co); hc.posX = 44; hc.posY = 93;
 			foreach (GameObject b in new[] { en, co }) foreach (Transform t in b.transform) if (t.GetComponent<BoxCollider>() != null) t.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
 		}
 

@@ -34,15 +34,98 @@ namespace Player
 			HashSet<string> menus = Scenes.P == null ? new HashSet<string>() : Scenes.P.menus;
 			var open = objs.Where(g => g.transform.parent == null && g.activeInHierarchy && menus.Contains(Clean(g.name))).Select(g => Clean(g.name)).ToList();
 			sb.AppendLine("menus: " + (open.Count == 0 ? "(none)" : string.Join(", ", open)));
+			foreach (GameObject m in objs.Where(g => g.transform.parent == null && g.activeInHierarchy && menus.Contains(Clean(g.name))))
+			{
+				string icons = Icons(m);
+				if (icons != "") sb.AppendLine("  " + Clean(m.name) + ":" + icons);
+			}
+			GameObject gc = GameObject.Find("GameController");
+			if (gc != null)
+			{
+				var music = gc.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying).Select(a => a.name).ToList();
+				sb.AppendLine("music: " + (music.Count == 0 ? "(silent)" : string.Join(", ", music)));
+			}
+			if (Application.loadedLevelName == "Menu") MapState(sb);
 			sb.AppendLine("texts:");
 			foreach (GameObject g in objs)
 			{
 				TextMesh tm = g.GetComponent<TextMesh>();
 				if (tm == null || !Visible(g) || string.IsNullOrEmpty(tm.text)) continue;
-				sb.AppendLine("  " + PathOf(g) + ": \"" + tm.text.Replace("\n", " ") + "\"");
+				sb.AppendLine("  " + PathOf(g) + ": \"" + tm.text.Replace("\n", " ") + "\"" + RowMark(g));
 			}
 			if (Application.loadedLevelName == "Round") Board(sb);
 			return sb.ToString();
+		}
+
+		// a friend row's name: [x] or [ ] for its tick, and the sprite its heart or box shows once used (fb_heart_off)
+		static string RowMark(GameObject g)
+		{
+			Transform row = g.transform.parent;
+			if (g.name != "name" || row == null) return "";
+			Transform check = row.Find("b_checkbox_on");
+			if (row.GetComponent<FBFriendRow>() != null && check != null) return Visible(check.gameObject) ? " [x]" : " [ ]";
+			Transform box = row.Find("bb_heart") ?? row.Find("b_box");
+			SpriteRenderer sr = box == null ? null : box.GetComponent<SpriteRenderer>();
+			return sr != null && sr.sprite != null && sr.sprite.name != box.name ? " [" + sr.sprite.name + "]" : "";
+		}
+
+		static bool Shown(GameObject g)
+		{
+			return Visible(g) && g.transform.localScale.x > 0.01f;
+		}
+
+		// what an open menu shows besides its texts: its stars, the icons put into it (tasks, boosters, a chosen
+		// booster's check box), and its switches (a red line over a button means off)
+		static string Icons(GameObject menu)
+		{
+			var sb = new StringBuilder();
+			var stars = Enumerable.Range(1, 3).Select(i => menu.transform.Find("star" + i)).Where(t => t != null).ToList();
+			if (stars.Count > 0) sb.Append(" stars " + stars.Count(t => Shown(t.gameObject)) + "/3");
+			foreach (Transform t in menu.transform)
+			{
+				if (!t.gameObject.activeInHierarchy || !t.name.EndsWith("(Clone)") || t.name.StartsWith("toplist") || t.name.StartsWith("task_count")) continue;
+				Transform check = t.Find("b_checkbox_on");
+				sb.Append(" " + Clean(t.name) + (check != null && Visible(check.gameObject) ? "[chosen]" : ""));
+			}
+			foreach (Transform t in menu.transform)
+			{
+				Transform red = t.Find("bb_redline");
+				if (red != null) sb.Append(" " + t.name.Replace("_off", "") + (Visible(red.gameObject) ? " off" : " on"));
+			}
+			return sb.ToString();
+		}
+
+		// the map: each level's mark (map_round_on: played, map_round_active: the highest open one, map_round_off: not
+		// open yet) and stars, where the player's portrait and the sun stand, and how far the map is dragged
+		static void MapState(StringBuilder sb)
+		{
+			GameObject map = GameObject.Find("Map");
+			if (map == null) return;
+			MapRound[] rounds = map.GetComponentsInChildren<MapRound>();
+			Func<GameObject, string> at = g =>
+			{
+				if (g == null) return "-";
+				var near = rounds.OrderBy(r => (r.transform.position - g.transform.position).sqrMagnitude).First();
+				if ((near.transform.position - g.transform.position).sqrMagnitude < 0.01f) return near.name;
+				foreach (MapLocation l in map.GetComponentsInChildren<MapLocation>())
+				{
+					if ((l.transform.position - g.transform.position).sqrMagnitude < 0.01f) return l.name;
+					if ((l.transform.Find("door_pivot").position - g.transform.position).sqrMagnitude < 0.01f) return l.name + " door";
+				}
+				return "moving";
+			};
+			GameObject portrait = Host.Objects.LastOrDefault(g => g.activeInHierarchy && g.GetComponent<PortraitMe>() != null);
+			var suns = Host.Objects.Where(g => g.activeInHierarchy && Clean(g.name) == "round_sun").Select(at);
+			sb.AppendLine("map: camera y " + UnityEngine.Camera.main.transform.position.y.ToString("0.0") + ", portrait at " + at(portrait)
+				+ ", sun at " + string.Join(" ", suns.DefaultIfEmpty("-")));
+			foreach (MapRound r in rounds.OrderBy(r => r.numRound))
+			{
+				SpriteRenderer sr = r.GetComponent<SpriteRenderer>();
+				int stars = Enumerable.Range(1, 3).Count(i => Shown(r.transform.Find("round_star" + i).gameObject));
+				sb.AppendLine("  " + r.name + "  " + (sr.sprite == null ? "-" : sr.sprite.name).PadRight(18) + " stars " + stars);
+			}
+			foreach (GameObject f in Host.Objects.Where(g => g.activeInHierarchy && g.GetComponent<FBFriendTopLevelPortrait>() != null))
+				sb.AppendLine("  friend " + Base.topfriendLevelId[f.GetComponent<FBFriendTopLevelPortrait>().numRow] + " at " + at(f));
 		}
 
 		static void Board(StringBuilder sb)

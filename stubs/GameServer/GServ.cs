@@ -6,6 +6,7 @@
 // Base.respDeserialize reads: {"resp":"<string>"} as application/json, or, with JFM_GSERV_FORMAT=xml,
 // <getmodel xmlns="http://schemas.datacontract.org/2004/07/GameManager.Controllers"><resp>..</resp></getmodel>.
 // Everything is answered from and kept in the store <data folder>/gserv.json (GServStore.cs).
+// It also serves the own-ad banners the store lists, at https://www.bridarel.com/<banner> (Banner).
 using System;
 using System.Collections.Generic;
 using System.Security;
@@ -35,6 +36,25 @@ namespace GameServer
 		public static void Register()
 		{
 			foreach (string url in Urls) WebHosts.Register(url, Handle);
+			WebHosts.Register(BannerUrl, Banner);
+		}
+
+		// the own-ad banners (MenuAdsOur loads BannerUrl + a name of AdvBanners.xml): a blank picture for each name
+		// the store lists (op 14), 404 for any other
+		public const string BannerUrl = "https://www.bridarel.com/";
+
+		static WebReply Banner(string url, WWWForm form)
+		{
+			string name = url.Substring(BannerUrl.Length);
+			if (!GServStore.Load().ad_banners.Contains(name))
+			{
+				Debug.Log("[gserv] banner " + name + " -> 404 Not Found");
+				return new WebReply { error = "404 Not Found", text = "" };
+			}
+			Debug.Log("[gserv] banner " + name);
+			var reply = new WebReply { bytes = new byte[64 * 64 * 4] };
+			reply.headers["CONTENT-TYPE"] = "image/png";
+			return reply;
 		}
 
 		public static WebReply Handle(string url, WWWForm form)

@@ -91,6 +91,7 @@ namespace UnityEngine
 			bool active = g.activeInHierarchy;
 			foreach (Component c in g.components.ToArray())
 			{
+				if (c is IAutoPlay ap && !c.destroyed) ap.Live(active && ((Behaviour)c).enabled);
 				var mb = c as MonoBehaviour;
 				if (mb == null || mb.destroyed) continue;
 				if (active && !mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.dll): Renderer, MeshRenderer, SpriteRenderer, Sprite, Texture,
 // Texture2D, Material, TextMesh (state only, nothing is drawn), AudioSource and AudioClip (silent, but "playing"
-// for the clip's length), legacy Animation and the Animator (clips with a length and events sent by SendMessage).
+// for the clip's length), legacy Animation and the Animator (clips with a length and events sent by SendMessage;
+// legacy clips may also move a Transform's scale or position along straight-line curves).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -126,6 +127,37 @@ namespace UnityEngine
 			int i = list.FindLastIndex(x => x.time <= e.time);
 			list.Insert(i + 1, e);
 		}
+		// legacy curves: a Transform's localScale/localPosition axis (of the holder, or of the child at relativePath)
+		internal readonly List<(string path, Type type, string property, AnimationCurve curve)> curves = new List<(string, Type, string, AnimationCurve)>();
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+		{
+			curves.RemoveAll(c => c.path == relativePath && c.type == type && c.property == propertyName);
+			if (curve != null) curves.Add((relativePath, type, propertyName, curve));
+		}
+	}
+
+	public struct Keyframe
+	{
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
+	}
+
+	// only straight-line curves (AnimationCurve.Linear); Evaluate holds the end values outside the keys
+	public sealed class AnimationCurve
+	{
+		public Keyframe[] keys;
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve { keys = new[] { new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd) } };
+		}
+		public float Evaluate(float time)
+		{
+			if (time <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+				if (time <= keys[i].time)
+					return Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
+			return keys[keys.Length - 1].value;
+		}
 	}
 
 	// One clip playing on a GameObject: time advances while the holder is enabled and active; the clip's events go
@@ -152,6 +184,7 @@ namespace UnityEngine
 			if (holder.destroyed) { Stop(); return; }
 			if (!holder.enabled || !holder.gameObject.activeInHierarchy || clip == null) return;
 			t += dt;
+			Sample(Math.Min(t, clip.length));
 			AnimationEvent[] evs = clip.events;
 			AnimationClip playing = clip;
 			while (next < evs.Length && (evs[next].time <= t || t >= clip.length))
@@ -160,6 +193,24 @@ namespace UnityEngine
 				if (clip != playing || holder.destroyed) return; // restarted or stopped by the event
 			}
 			if (t >= clip.length) Stop();
+		}
+
+		void Sample(float time)
+		{
+			foreach (var c in clip.curves)
+			{
+				Transform tr = c.path == "" ? holder.transform : holder.transform.Find(c.path);
+				if (tr == null || c.type != typeof(Transform)) continue;
+				string[] p = c.property.Split('.');
+				float v = c.curve.Evaluate(time);
+				if (p[0] == "localScale" || p[0] == "m_LocalScale") tr.localScale = Axis(tr.localScale, p[1], v);
+				else if (p[0] == "localPosition" || p[0] == "m_LocalPosition") tr.localPosition = Axis(tr.localPosition, p[1], v);
+			}
+		}
+		static Vector3 Axis(Vector3 v, string axis, float value)
+		{
+			if (axis == "x") v.x = value; else if (axis == "y") v.y = value; else v.z = value;
+			return v;
 		}
 
 		static void Fire(GameObject g, AnimationEvent e)
@@ -195,9 +246,19 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class Animation : Behaviour
+	// the engine plays an Animation's default clip (playAutomatically) and an Animator's state each time it is enabled
+	internal interface IAutoPlay { void Live(bool on); }
+
+	public sealed class Animation : Behaviour, IAutoPlay
 	{
 		public AnimationClip clip;
+		public bool playAutomatically = true;
+		[NonSerialized] bool live;
+		void IAutoPlay.Live(bool on)
+		{
+			if (on && !live && playAutomatically && !isPlaying) Play();
+			live = on;
+		}
 		List<string> names = new List<string>();
 		List<AnimationClip> clips = new List<AnimationClip>();
 		[NonSerialized] ClipPlayer player;
@@ -231,12 +292,20 @@ namespace UnityEngine
 		public bool IsPlaying(string name) { return isPlaying && player.clip == GetClip(name); }
 	}
 
-	public sealed class Animator : Behaviour
+	public sealed class Animator : Behaviour, IAutoPlay
 	{
 		sealed class State { public string parameter; public int value; public AnimationClip clip; }
 		List<State> states = new List<State>();
 		[NonSerialized] Dictionary<string, float> values;
 		[NonSerialized] ClipPlayer player;
+		[NonSerialized] bool live;
+		// enabled: plays the state of its parameters' current values (0 until set)
+		void IAutoPlay.Live(bool on)
+		{
+			State s = on && !live ? states.Find(x => GetInteger(x.parameter) == x.value) : null;
+			if (s != null) player = ClipPlayer.Start(this, s.clip, player);
+			live = on;
+		}
 
 		// host side, not Unity's: SetInteger(parameter, value) plays the clip
 		public void AddState(string parameter, int value, AnimationClip clip)

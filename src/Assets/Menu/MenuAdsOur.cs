@@ -23,7 +23,7 @@ public class MenuAdsOur : MonoBehaviour {
 	
 	void Start() {
 		SetOrientScreen();
-		prevPhase = Base.GamePhase;
+		prevPhase = Phases.WaitUser;	// shown on the map after a round: the phase left is still the round's
 		Base.GamePhase = Phases.AdsOur;
 		datacontroller = GameObject.Find("DataController").GetComponent<DataController>();
 		url = datacontroller.getAdvUrl(id_game);

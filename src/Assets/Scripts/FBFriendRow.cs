@@ -54,7 +54,7 @@ public class FBFriendRow : MonoBehaviour
 		zCur = gameObject.transform.position.z;
 		
 		// Нет приглашения, спрятать монеты
-		if (Base.friendInvite[numRow] == 0) {
+		if (numRow >= Base.friendInvite.Count || Base.friendInvite[numRow] == 0) {
 			Base.getChildObjectByName(gameObject, "coins_check").GetComponent<SpriteRenderer>().renderer.enabled = false;
 		}
 		
@@ -135,6 +135,7 @@ public class FBFriendRow : MonoBehaviour
 	// Отметить флаг
 	public void CheckBoxOnOff(bool on) {
 		Base.getChildObjectByName(gameObject, "b_checkbox_on").GetComponent<SpriteRenderer>().renderer.enabled = on;
+		Base.friendBox[numRow] = on ? 1 : 0;
 	}
 	// Получить состояние строки
 	private bool IsCheckboxOn() {

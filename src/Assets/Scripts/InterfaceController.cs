@@ -77,6 +77,7 @@ public class InterfaceController : MonoBehaviour
         datacontroller = GameObject.Find("DataController").GetComponent<DataController>();
         InvokeRepeating("TimerEverySecond", 0, 1);  // timer event      
         if (Application.loadedLevelName == "Load") CallFBInit();  // fb init
+        if (Application.loadedLevelName == "Menu") CreateEngagements();  // rate us, invite, send lives
     }
     void TimerEverySecond()
     {
@@ -127,7 +128,7 @@ public class InterfaceController : MonoBehaviour
             Vector3 posdisconnecting = new Vector3(0, Camera.main.transform.position.y, -4);
             Instantiate(disconnectMenu, posdisconnecting, Quaternion.identity);
         }
-        if (!FB.IsLoggedIn)
+        else if (!FB.IsLoggedIn)
         {
             Vector3 posdi = new Vector3(0, Camera.main.transform.position.y, -4);
             Instantiate(disconnectMenu, posdi, Quaternion.identity);
@@ -656,6 +657,7 @@ public class InterfaceController : MonoBehaviour
                                 if (sdata.location_key2 == "0") sdata.location_key2 = keysid1[j];
                             else
                                 if (sdata.location_key3 == "0") sdata.location_key3 = keysid1[j];
+                            keys = keys + "," + keysid1[j];
                         }
                     }
                 }

@@ -436,6 +436,8 @@ public class Round : MonoBehaviour {
 				else
 				{
 					CreateStone();
+					ShotCannons();
+					hudmoves.CheckStateDragon();
 					Base.GamePhase = Phases.BeforeWaitUser;			
 				}
 			}

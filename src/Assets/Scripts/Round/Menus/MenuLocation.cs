@@ -86,6 +86,7 @@ public class MenuLocation : MonoBehaviour {
 						}
 						else {
 						Base.PhasesStack.Push(Phases.WaitUser);
+						datacontroller.SetCoinsCount(-price, delegate(DataResult cdata) { Base.sendMessageToObject("HudMapCoins", "checkCoins"); });
 						
 							if (price == 12) {
 								key1 = "-2";
