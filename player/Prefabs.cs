@@ -340,6 +340,7 @@ namespace Player
 			GameObject plusfx = Root("plus_particle");
 			B.Spr("sprite", plusfx);
 			ChipPlusParticle pp = B.Add<ChipPlusParticle>(plusfx); pp.chipSpeed = 0.5f; pp.chipAcelerate = 0.3f;
+			pp.particleDestination = Fx("plus_hit");
 			GameObject rainfx = Root("rainbow_particle");
 			B.Spr("sprite", rainfx);
 			ChipRainbowParticle rp = B.Add<ChipRainbowParticle>(rainfx); rp.chipSpeed = 0.5f; rp.chipAcelerate = 0.3f;

@@ -122,7 +122,7 @@ namespace Player
 			{
 				SpriteRenderer sr = r.GetComponent<SpriteRenderer>();
 				int stars = Enumerable.Range(1, 3).Count(i => Shown(r.transform.Find("round_star" + i).gameObject));
-				sb.AppendLine("  " + r.name + "  " + (sr.sprite == null ? "-" : sr.sprite.name).PadRight(18) + " stars " + stars);
+				sb.AppendLine("  " + r.name + "  " + (sr.sprite == null ? "-" : sr.sprite.name).PadRight(21) + " stars " + stars);
 			}
 			foreach (GameObject f in Host.Objects.Where(g => g.activeInHierarchy && g.GetComponent<FBFriendTopLevelPortrait>() != null))
 				sb.AppendLine("  friend " + Base.topfriendLevelId[f.GetComponent<FBFriendTopLevelPortrait>().numRow] + " at " + at(f));
@@ -141,6 +141,7 @@ namespace Player
 				Cell c = r.cells[i];
 				if (c.stateCell == Cell.fieldEnum.Block) { cell[i] = "#"; continue; }
 				string s = c.curObjLayers[1] == null ? "." : Clean(c.curObjLayers[1].name);
+				if (c.curObjLayers[1] != null && c.curObjLayers[1].GetComponent<ChipBehaviour>().GetCountChip() > 1) s += "x" + c.curObjLayers[1].GetComponent<ChipBehaviour>().GetCountChip();
 				if (c.curObjLayers[0] != null) s = Clean(c.curObjLayers[0].name) + ":" + s;
 				if (c.curObjLayers[2] != null) s += "/" + Clean(c.curObjLayers[2].name);
 				if (c.stateCell == Cell.fieldEnum.Clear) s = "(" + s + ")";
@@ -161,6 +162,30 @@ namespace Player
 			var foot = new StringBuilder("     ");
 			for (int col = 0; col < cols; col++) foot.Append(((char)('a' + col)).ToString().PadRight(w));
 			sb.AppendLine(foot.ToString().TrimEnd());
+			sb.AppendLine(RoundState(r));
+		}
+
+		// the round's HUD stars (a full star mask), the chips the hint shows, the dragon's state, the cannons' shots
+		static string RoundState(Round r)
+		{
+			GameObject moves = GameObject.Find("Hud_moves");
+			int stars = 0;
+			for (int i = 1; moves != null && i <= 3; i++)
+			{
+				GameObject star = Base.getChildObjectByName(moves, "star" + i);
+				if (Base.getChildObjectByName(star, "starmask").transform.position.y - star.transform.position.y > 0.4f) stars++;
+			}
+			string s = "round: stars " + stars + "/3";
+			Func<GameObject, string> at = g => { int c = r.CellXY(g.transform.position); return c < 0 ? "off the board" : GameData.NameOf(c, r.countColumns); };
+			var hint = r.hint.Where(g => g != null).ToList();
+			if (hint.Count > 0) s += ", hint " + string.Join(" ", hint.Select(at));
+			if (r.typround == RoundType.Boss && moves != null)
+				foreach (Transform d in Base.getChildObjectByName(moves, "dragon").transform) s += ", dragon " + Clean(d.name);
+			var shots = Host.Objects.Where(g => g.activeInHierarchy && g.GetComponent<ChipBullet>() != null).ToList();
+			if (shots.Count > 0) s += ", shots " + string.Join(" ", shots.Select(at));
+			var blasts = Host.Objects.Where(g => g.activeInHierarchy && Clean(g.name) == "bullet_blast").ToList();
+			if (blasts.Count > 0) s += ", shot blasts " + string.Join(" ", blasts.Select(at));
+			return s;
 		}
 	}
 }

@@ -52,6 +52,7 @@ public class ChipsTests
 	static Round BuildRound(int seed, int[] fruits, TypeChip taskType, int taskSubtype, int taskCount)
 	{
 		Host.Reset();
+		Base.curRound = 1;	// a level with no mania time
 		Random.seed = seed;
 		Host.Building = true;
 		GameObject[] chips = fruits.Select(Fruit).ToArray();

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +14,7 @@ static class Game
 {
 	public static string Data;
 
-	public static void Start(string fbProfile = null)
+	public static void Start(string fbProfile = null, string levels = null)
 	{
 		Data = Path.Combine(Path.GetTempPath(), "jfm-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Data);
@@ -22,9 +24,21 @@ static class Game
 		UnityEngine.Random.seed = 7;
 		FB.Reset();
 		OnePF.OpenIAB.Reset();
+		ChartboostSDK.Chartboost.Shown.Clear();
+		GoogleMobileAds.Api.InterstitialAd.Shown.Clear();
+		GoogleAnalyticsV3.Logged.Clear();
+		PushNotificationsAndroid.Scheduled.Clear();
 		GameServer.GServ.Register();
-		typeof(Base).TypeInitializer.Invoke(null, null);
-		Player.Scenes.Install();
+		// Base's statics as at start: zeroed (fields the type initializer does not set, like GamePhase, would keep what the
+		// test before left), then the type initializer run again (TypeInitializer.Invoke does not run it a second time)
+		foreach (FieldInfo f in typeof(Base).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			if (!f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		var init = new DynamicMethod("BaseInit", null, Type.EmptyTypes, typeof(Base).Module, true);
+		ILGenerator il = init.GetILGenerator();
+		il.Emit(OpCodes.Call, typeof(Base).TypeInitializer);
+		il.Emit(OpCodes.Ret);
+		init.Invoke(null, null);
+		Player.Scenes.Install(levels);
 		Host.LoadScene("Load");
 		Host.Run(1f);
 	}

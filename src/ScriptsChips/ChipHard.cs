@@ -56,6 +56,7 @@ public class ChipHard : ChipBehaviour {
             }
             if(transform.position==spriteDestination){
 				isMoving=0;
+				hudtarget.tasks[numtask].GetComponent<ChipTask>().AddCount(1);
                 DestroyChip();
             }
         }

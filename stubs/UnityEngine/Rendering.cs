@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.dll): Renderer, MeshRenderer, SpriteRenderer, Sprite, Texture,
 // Texture2D, Material, TextMesh (state only, nothing is drawn), AudioSource and AudioClip (silent, but "playing"
 // for the clip's length), legacy Animation and the Animator (clips with a length and events sent by SendMessage;
-// legacy clips may also move a Transform's scale or position along straight-line curves).
+// legacy clips may also move a Transform's scale or position along straight-line curves; as in Unity, an enabled
+// Animation plays its default clip unless playAutomatically is off, and an enabled Animator its current state).
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -106,7 +106,7 @@ public class MapRound : MonoBehaviour {
 	// Устанавливает текущий круг
 	public void SetMaxRound() {
 		RoundType rt = gamecontroller.rounds[numRound-1].GetComponent<Round>().typround;
-		if (rt == RoundType.Normal) {
+		if (rt != RoundType.Boss) {
 			gameObject.GetComponent<SpriteRenderer>().sprite = Base.getSpriteFromAtlas("atlas_menu02", "map_round_active");
 		}
 		if (rt == RoundType.Boss) {

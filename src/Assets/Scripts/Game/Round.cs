@@ -1785,12 +1785,12 @@ public class Round : MonoBehaviour {
         }
 		if (chip != null) 
 		{
+			chip.GetComponent<ChipBehaviour>().isDetonated = true;	
 		    foreach (int c in cllbmb)
 		    { 
 		    	CreateBacklight(c);
 				CreateBackLightHVB(c);
 		    }
-			chip.GetComponent<ChipBehaviour>().isDetonated = true;	
 		}
 	}
 	

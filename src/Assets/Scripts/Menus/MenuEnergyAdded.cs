@@ -13,14 +13,13 @@ public class MenuEnergyAdded : MonoBehaviour {
 	}
 	
 	private void SetOrientScreen() {
-		
-		prevPhase=Base.GamePhase;
-		Base.GamePhase=Phases.EnergyAdded;
-		
 		Base.SetMenuOrientScreen(gameObject);
 	}
 	
 	void Start(){
+		prevPhase=Base.GamePhase;
+		Base.GamePhase=Phases.EnergyAdded;
+		
 		SetOrientScreen();
 	}
 	
