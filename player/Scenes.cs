@@ -106,7 +106,7 @@ namespace Player
 			B.Add<PushNotificationsAndroid>(B.Obj("PushController", null));
 			B.Add<AdsController>(B.Obj("AdsGameController", null)).ourads = P["m_ads_our"];
 			B.Add<StoreController>(B.Obj("StoreController", null)).coins = new[] { 10, 25, 60, 150 };
-			B.Add<AdMob>(B.Obj("AdMob", null)).adUnitId = "ca-app-pub-3940256099942544/1033173712";
+			B.Add<AdMob>(B.Obj("AdMob", null)).adUnitId = "juicefruitmania-interstitial";
 			return g;
 		}
 

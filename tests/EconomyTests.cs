@@ -10,30 +10,11 @@ using Xunit;
 // phone whose data folder holds the saved state a test needs (lives, coins, scores, locations).
 public class EconomyTests
 {
-	static string easy;
-
 	// a new phone on the project's map with every level made short: 3 moves, 3 apples to collect, three fruits;
 	// level 1 has a stone on b5 and an iced chip on f5
 	static void StartEasy()
 	{
-		if (easy == null)
-		{
-			JsonNode d = JsonNode.Parse(File.ReadAllText(Player.Scenes.DefaultLevels));
-			foreach (JsonNode l in d["levels"].AsArray())
-			{
-				JsonObject o = l.AsObject();
-				foreach (string k in new[] { "walls", "crystals", "bossThrowsSet", "bossThrowsRand" }) o.Remove(k);
-				o["type"] = "Simple"; o["moves"] = 3;
-				o["chips"] = new JsonArray("apple", "orange", "banana");
-				o["tasks"] = JsonNode.Parse(@"[{""task"": ""apple"", ""count"": 3}]");
-				string plain = ". . . . . . .";
-				o["rows"] = new JsonArray("in in in in in in in", plain, (int)o["level"] == 1 ? ". stone . . . ice ." : plain, plain, plain, plain, plain);
-			}
-			Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jfm-tests"));
-			easy = Path.Combine(Path.GetTempPath(), "jfm-tests", "easy-levels-" + Guid.NewGuid().ToString("N") + ".json");
-			File.WriteAllText(easy, d.ToJsonString());
-		}
-		Game.Start(levels: easy);
+		Game.Start(levels: Game.ShortLevels("easy-levels", 3, ". stone . . . ice ."));
 	}
 
 	static void Write(string file, string xml) { File.WriteAllText(Path.Combine(Game.Data, file), xml); }
@@ -64,23 +45,6 @@ public class EconomyTests
 	static string Text(string parent, string name) { return Child(parent, name).GetComponent<TextMesh>().text; }
 	static bool Shown(string parent, string name) { return Child(parent, name).renderer.enabled; }
 
-	// the cells of three neighbouring plain chips of that fruit (1 apple, 2 orange, 3 banana) on the board
-	static string[] Three(int fruit)
-	{
-		Round r = Base.currentRound();
-		Func<int, bool> ok = i => r.cells[i].curObjLayers[1] != null && r.cells[i].curObjLayers[2] == null
-			&& r.cells[i].curObjLayers[1].GetComponent<ChipBehaviour>().typeChip == TypeChip.ChipSimple
-			&& r.cells[i].curObjLayers[1].GetComponent<ChipBehaviour>().SubtypeChip == fruit;
-		Func<int, int, bool> near = (a, b) => a != b && Math.Abs(r.cells[a].row - r.cells[b].row) <= 1 && Math.Abs(r.cells[a].column - r.cells[b].column) <= 1;
-		int n = r.cells.Length;
-		for (int a = 0; a < n; a++)
-			for (int b = 0; b < n; b++)
-				for (int c = 0; c < n; c++)
-					if (a != c && ok(a) && ok(b) && ok(c) && near(a, b) && near(b, c))
-						return new[] { a, b, c }.Select(i => Player.GameData.NameOf(i, r.countColumns)).ToArray();
-		return null;
-	}
-
 	static string Chip(string cell)
 	{
 		Round r = Base.currentRound();
@@ -101,7 +65,7 @@ public class EconomyTests
 	// three chains of oranges or bananas: out of moves
 	static void Lose()
 	{
-		for (int i = 0; i < 3; i++) Game.Chain(Three(2) ?? Three(3));
+		for (int i = 0; i < 3; i++) Game.Chain(Game.Three(2) ?? Game.Three(3));
 		Host.Run(2f);
 		Assert.Equal(1, Open("m_out_of_moves"));
 	}
@@ -110,7 +74,7 @@ public class EconomyTests
 	static void Win(int level)
 	{
 		Play(level);
-		Game.Chain(Three(1));
+		Game.Chain(Game.Three(1));
 		Host.Run(4f);
 		Assert.Equal(Phases.MenuComplete, Base.GamePhase);
 		Game.Tap("b_next");

@@ -49,22 +49,6 @@ public class MapRoundJobsTests
 	static bool PortraitAt(int n) { return (Base.map().portraitMe.portrait.transform.position - MapLevel(n).transform.position).magnitude < 0.01f; }
 	static bool Playing(string music) { return Child(GameObject.Find("GameController"), music).audio.isPlaying; }
 
-	// three neighbouring cells holding that fruit (1 apple, 2 orange)
-	static string[] Three(int fruit)
-	{
-		Round r = Base.currentRound();
-		Func<int, bool> ok = i => r.cells[i].curObjLayers[1] != null && r.cells[i].curObjLayers[1].GetComponent<ChipBehaviour>().SubtypeChip == fruit
-			&& r.cells[i].curObjLayers[1].GetComponent<ChipBehaviour>().typeChip == TypeChip.ChipSimple;
-		Func<int, int, bool> near = (a, b) => a != b && Math.Abs(a % r.countColumns - b % r.countColumns) <= 1 && Math.Abs(a / r.countColumns - b / r.countColumns) <= 1;
-		int n = r.cells.Length;
-		for (int a = 0; a < n; a++)
-			for (int b = 0; b < n; b++)
-				for (int c = 0; c < n; c++)
-					if (a != c && ok(a) && ok(b) && ok(c) && near(a, b) && near(b, c))
-						return new[] { a, b, c }.Select(i => Player.GameData.NameOf(i, r.countColumns)).ToArray();
-		throw new Exception("no three of fruit " + fruit + " on the board");
-	}
-
 	static void Play(int level)
 	{
 		Game.Tap("level" + level);
@@ -78,7 +62,7 @@ public class MapRoundJobsTests
 	static GameObject Win()
 	{
 		Play(1);
-		Game.Chain(Three(1));
+		Game.Chain(Game.Three(1));
 		Assert.Equal(Phases.Complete, Base.GamePhase);
 		Assert.NotNull(Menu("cat_win"));
 		Host.Run(3f);
@@ -165,7 +149,7 @@ public class MapRoundJobsTests
 		Assert.True(PortraitAt(2));
 		Game.Tap("b_play");
 		Player.Program.Settle();
-		Game.Chain(Three(1));
+		Game.Chain(Game.Three(1));
 		Host.Run(3f);
 		Game.Tap("b_close");
 		Host.Run(2f);
@@ -180,8 +164,8 @@ public class MapRoundJobsTests
 		Start(100);
 		Game.Tap("b_play");
 		Play(2);
-		Game.Chain(Three(1));
-		Game.Chain(Three(2));
+		Game.Chain(Game.Three(1));
+		Game.Chain(Game.Three(2));
 		GameObject offer = Menu("m_out_of_moves");
 		Assert.Equal(Phases.OutOfMoves, Base.GamePhase);
 

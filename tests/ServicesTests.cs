@@ -12,27 +12,9 @@ using Xunit;
 // new phone whose levels are one move long: three apples win, any other chain runs out of moves.
 public class ServicesTests
 {
-	static string oneMove;
-
 	static void Start()
 	{
-		if (oneMove == null)
-		{
-			JsonNode d = JsonNode.Parse(File.ReadAllText(Player.Scenes.DefaultLevels));
-			foreach (JsonNode l in d["levels"].AsArray())
-			{
-				JsonObject o = l.AsObject();
-				foreach (string k in new[] { "walls", "crystals", "bossThrowsSet", "bossThrowsRand" }) o.Remove(k);
-				o["type"] = "Simple"; o["moves"] = 1;
-				o["chips"] = new JsonArray("apple", "orange", "banana");
-				o["tasks"] = JsonNode.Parse(@"[{""task"": ""apple"", ""count"": 3}]");
-				o["rows"] = new JsonArray(new[] { "in in in in in in in" }.Concat(Enumerable.Repeat(". . . . . . .", 6)).Select(r => (JsonNode)r).ToArray());
-			}
-			Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jfm-tests"));
-			oneMove = Path.Combine(Path.GetTempPath(), "jfm-tests", "one-move-levels.json");
-			File.WriteAllText(oneMove, d.ToJsonString());
-		}
-		Game.Start(levels: oneMove);
+		Game.Start(levels: Game.ShortLevels("one-move-levels", 1));
 	}
 
 	static void Write(string file, string text) { File.WriteAllText(Path.Combine(Game.Data, file), text); }
@@ -46,21 +28,6 @@ public class ServicesTests
 			+ "<AddParam><name>engagement_from_level</name><value>" + engagementFromLevel + "</value></AddParam></paramlist></AddParams>");
 	}
 
-	// three neighbouring chips of that fruit (1 apple, 2 orange, 3 banana)
-	static string[] Three(int fruit)
-	{
-		Round r = Base.currentRound();
-		Func<int, bool> ok = i => r.cells[i].curObjLayers[1] != null && r.cells[i].curObjLayers[1].GetComponent<ChipBehaviour>().SubtypeChip == fruit;
-		Func<int, int, bool> near = (a, b) => a != b && Math.Abs(r.cells[a].row - r.cells[b].row) <= 1 && Math.Abs(r.cells[a].column - r.cells[b].column) <= 1;
-		int n = r.cells.Length;
-		for (int a = 0; a < n; a++)
-			for (int b = 0; b < n; b++)
-				for (int c = 0; c < n; c++)
-					if (a != c && ok(a) && ok(b) && ok(c) && near(a, b) && near(b, c))
-						return new[] { a, b, c }.Select(i => Player.GameData.NameOf(i, r.countColumns)).ToArray();
-		return null;
-	}
-
 	static void Play(int level)
 	{
 		Game.Tap("level" + level);
@@ -69,8 +36,8 @@ public class ServicesTests
 		Assert.Equal(Phases.WaitUser, Base.GamePhase);
 	}
 
-	static void Win() { Game.Chain(Three(1)); Host.Run(4f); Assert.Equal(Phases.MenuComplete, Base.GamePhase); }
-	static void OutOfMoves() { Game.Chain(Three(2) ?? Three(3)); Host.Run(2f); Assert.Equal(1, Open("m_out_of_moves")); }
+	static void Win() { Game.Chain(Game.Three(1)); Host.Run(4f); Assert.Equal(Phases.MenuComplete, Base.GamePhase); }
+	static void OutOfMoves() { Game.Chain(Game.Three(2) ?? Game.Three(3)); Host.Run(2f); Assert.Equal(1, Open("m_out_of_moves")); }
 	static void Fail() { OutOfMoves(); Game.Tap("b_close"); Game.Tap("b_close"); Assert.Equal("Menu", Application.loadedLevelName); }
 	static void Exit() { Game.Tap("b_pause"); Game.Tap("b_quit_level"); Game.Tap("b_exit"); Assert.Equal("Menu", Application.loadedLevelName); }
 
@@ -135,7 +102,7 @@ public class ServicesTests
 		Assert.Equal(new[] { "interstitial Game Over" }, Chartboost.Shown);
 		Play(1);
 		Exit();
-		Assert.Equal(new[] { "ca-app-pub-3940256099942544/1033173712" }, InterstitialAd.Shown);
+		Assert.Equal(new[] { "juicefruitmania-interstitial" }, InterstitialAd.Shown);
 		Assert.Equal(new[] { "interstitial Game Over" }, Chartboost.Shown);
 	}
 

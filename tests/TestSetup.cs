@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
@@ -55,5 +57,44 @@ static class Game
 	{
 		Assert.True(Player.Program.Chain(cells), "no chain " + string.Join(" ", cells));
 		Player.Program.Settle();
+	}
+
+	// the project's levels made short, written once per name: every level 'moves' long, three fruits (apple, orange,
+	// banana), a task of 3 apples, no walls, crystals or throws; 'level1Row3' the third row from the top of level 1
+	public static string ShortLevels(string name, int moves, string level1Row3 = ". . . . . . .")
+	{
+		string path = Path.Combine(Path.GetTempPath(), "jfm-tests", name + "-" + moves + ".json");
+		JsonNode d = JsonNode.Parse(File.ReadAllText(Player.Scenes.DefaultLevels));
+		foreach (JsonNode l in d["levels"].AsArray())
+		{
+			JsonObject o = l.AsObject();
+			foreach (string k in new[] { "walls", "crystals", "bossThrowsSet", "bossThrowsRand" }) o.Remove(k);
+			o["type"] = "Simple"; o["moves"] = moves;
+			o["chips"] = new JsonArray("apple", "orange", "banana");
+			o["tasks"] = JsonNode.Parse(@"[{""task"": ""apple"", ""count"": 3}]");
+			string plain = ". . . . . . .";
+			o["rows"] = new JsonArray("in in in in in in in", plain, (int)o["level"] == 1 ? level1Row3 : plain, plain, plain, plain, plain);
+		}
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		File.WriteAllText(path, d.ToJsonString());
+		return path;
+	}
+
+	// the cells of three neighbouring plain chips of that fruit (1 apple, 2 orange, 3 banana) with no ice on them,
+	// as the player names cells; null when the board has none
+	public static string[] Three(int fruit)
+	{
+		Round r = Base.currentRound();
+		Func<int, bool> ok = i => r.cells[i].curObjLayers[1] != null && r.cells[i].curObjLayers[2] == null
+			&& r.cells[i].curObjLayers[1].GetComponent<ChipBehaviour>().typeChip == TypeChip.ChipSimple
+			&& r.cells[i].curObjLayers[1].GetComponent<ChipBehaviour>().SubtypeChip == fruit;
+		Func<int, int, bool> near = (a, b) => a != b && Math.Abs(r.cells[a].row - r.cells[b].row) <= 1 && Math.Abs(r.cells[a].column - r.cells[b].column) <= 1;
+		int n = r.cells.Length;
+		for (int a = 0; a < n; a++)
+			for (int b = 0; b < n; b++)
+				for (int c = 0; c < n; c++)
+					if (a != c && ok(a) && ok(b) && ok(c) && near(a, b) && near(b, c))
+						return new[] { a, b, c }.Select(i => Player.GameData.NameOf(i, r.countColumns)).ToArray();
+		return null;
 	}
 }
