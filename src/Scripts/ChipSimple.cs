@@ -33,12 +33,7 @@ public class ChipSimple : ChipBehaviour {
 	public override void DeleteChip(GameObject obj) {
 		if (obj != this.gameObject || obj == null) {
 			if (!isDeleted) {
-				isDeleted = true;
-				if (currentRound == null) {
-					currentRound = Base.currentRound();
-				}
-				AddDelay();
-				ClearCell();
+				TakeFromCell();
 
 				int numtask = currentRound.ChipInTasks(typeChip, subtypeChip);
 				Base.hudTarget().AddScore(20);
@@ -60,12 +55,7 @@ public class ChipSimple : ChipBehaviour {
 	public override void SilentDeleteChip(GameObject obj) {
 		if (obj != this.gameObject || obj == null) {
 			if (!isDeleted) {
-				isDeleted = true;
-				if (currentRound == null) {
-					currentRound = Base.currentRound();
-				}
-				AddDelay();
-				ClearCell();
+				TakeFromCell();
 				GetComponent<Animation>().Play("delete_scale");
 				Invoke("DestroyChip", 0.5f);
 			}
@@ -73,7 +63,9 @@ public class ChipSimple : ChipBehaviour {
 	}
 
 	// убрать фишку из клетки: лед под ней трескается, бонус под ней срабатывает
-	void ClearCell() {
+	void TakeFromCell() {
+		isDeleted = true;
+		AddDelay();
 		int cellcur = currentRound.ChipInCell(this.gameObject);
 		if (cellcur < 0) {
 			return;
