@@ -192,11 +192,13 @@ public class FacebookTests
 	[Fact]
 	public void MailIsListedByKindAndAcceptingAddsLivesKeysAndReplies()
 	{
-		Game.Start(Profile);
+		// the game's own invite among them is no mail
+		const string invite = @"{""from"": {""id"": ""100003"", ""name"": ""Dan Dale""}, ""message"": ""Join to Juice Fruit Mania adventures with me""}";
+		Game.Start(Profile.Replace("rounds\"},", "rounds\"}, " + invite + ","));
 		Server(@"{""scores"": {""2"": {" + Passed3 + "}}}");
 		Lives(2);
 		LogInAndPlay();
-		Assert.Equal("4", Text("mail_text"));
+		Assert.Equal("5", Text("mail_text"));
 		Game.Tap("b_mail");
 		Assert.Equal("fb_message_send,fb_message_ask,fb_message_ask_key,fb_message_send_key",
 			string.Join(",", GameObject.Find("rows_pivot").GetComponentsInChildren<FBMessageRow>().Select(r => r.name.Replace("(Clone)", ""))));
@@ -205,7 +207,7 @@ public class FacebookTests
 		Base.dataController().GetLocation(2, d => Assert.Equal("100003,0,0", d.location_key1 + "," + d.location_key2 + "," + d.location_key3));
 		Assert.Equal("I give you life for beat a rounds > 100003 send life", Sent(0));
 		Assert.Equal("I give you key for open a location > 100002 send key", Sent(1));
-		Assert.Empty(Fb().apprequests);
+		Assert.Equal("Join to Juice Fruit Mania adventures with me", Fb().apprequests.Single().message);
 		Assert.Equal("", Text("mail_text"));
 	}
 

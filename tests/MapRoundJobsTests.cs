@@ -159,6 +159,18 @@ public class MapRoundJobsTests
 	}
 
 	[Fact]
+	public void AReplayForLessKeepsTheBestScoreAndItsStars()
+	{
+		Start(150);
+		Game.Tap("b_play");
+		Win();
+		Assert.Equal(150, Score(1));
+		Game.Tap("b_close");
+		Host.Run(2f);
+		Assert.Equal(2, Stars(MapLevel(1), "round_star"));
+	}
+
+	[Fact]
 	public void OutOfMovesOffersMovesAndThenTheFailedMenuShowsEachTask()
 	{
 		Start(100);

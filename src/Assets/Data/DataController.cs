@@ -423,7 +423,7 @@ public class DataController : MonoBehaviour
 		for (int i = 0; i < scorelist.Count; i++) {
 			var newscore = doc2.CreateElement ("level");
 			int scrnew;
-			if (i == (levelnum - 1) % 100) {
+			if (i == (levelnum - 1) % 100 && scorenew > int.Parse (scorelist [i])) {
 				scrnew = scorenew;
 			} else {
 				scrnew = int.Parse (scorelist [i]);

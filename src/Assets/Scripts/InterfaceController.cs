@@ -557,14 +557,15 @@ public class InterfaceController : MonoBehaviour
                     var entry1 = new Dictionary<string, string>();
                     entry1["id"] = (string)dic2["id"];
                     entry1["name"] = (string)dic2["name"];
-                    Base.friendId.Add((string)dic2["id"]);
-                    Base.friendName.Add((string)dic2["name"]);
-                    Base.messageBox.Add(0);
-                    Base.messageId.Add((string)dic1["id"]);
                     if (entry["message"].Contains("I need more lives")) Base.messageType.Add(0);
                     else if (entry["message"].Contains("I give you life")) Base.messageType.Add(1);
                     else if (entry["message"].Contains("I need key")) Base.messageType.Add(2);
                     else if (entry["message"].Contains("I give you key")) Base.messageType.Add(3);
+                    else continue;
+                    Base.friendId.Add((string)dic2["id"]);
+                    Base.friendName.Add((string)dic2["name"]);
+                    Base.messageBox.Add(0);
+                    Base.messageId.Add((string)dic1["id"]);
                 }
             }
         }

@@ -436,8 +436,11 @@ public class Round : MonoBehaviour {
 				else
 				{
 					CreateStone();
-					ShotCannons();
-					hudmoves.CheckStateDragon();
+					if (typecombo != string.Empty)
+					{
+						ShotCannons();
+						hudmoves.CheckStateDragon();
+					}
 					Base.GamePhase = Phases.BeforeWaitUser;			
 				}
 			}
