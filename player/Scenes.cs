@@ -276,8 +276,9 @@ namespace Player
 			foreach (string o in new[] { "portrait", "landscape" })
 			{
 				GameObject h = B.Obj("hud_boosters_" + o, boosters, o == "portrait" ? 0 : 50, 0);
-				BoosterPivots(h, 0.9f);
-				BoosterPivots(B.Obj("hud_boosters_" + o + "_hide", h, 0, -2f), 0.9f);
+				bool column = o == "landscape";
+				BoosterPivots(h, column);
+				BoosterPivots(B.Obj("hud_boosters_" + o + "_hide", h, column ? 2f : 0, column ? 0 : -2f), column);
 			}
 			HudBosters hb = B.Add<HudBosters>(boosters);
 			hb.taptosetPortrait = P["taptoset_portrait"]; hb.taptosetLandscape = P["taptoset_landscape"];
@@ -285,11 +286,15 @@ namespace Player
 
 		static void Place(Transform parent, string child, float x, float y) { parent.Find(child).localPosition = new Vector3(x, y, 0); }
 
-		static void BoosterPivots(GameObject h, float y)
+		// portrait: a row above the bottom edge; landscape: a column inside the right edge, top to bottom
+		static void BoosterPivots(GameObject h, bool column)
 		{
-			B.Obj("pivot_pause", h, -3f, y);
-			B.Obj("pivot_taptoset", h, 0, y + 1.2f);
-			for (int i = 1; i <= 6; i++) B.Obj("pivot_booster_" + i, h, -2f + 1f * (i - 1), y);
+			for (int i = 0; i <= 6; i++)
+			{
+				float along = -3f + 1f * i;
+				B.Obj(i == 0 ? "pivot_pause" : "pivot_booster_" + i, h, column ? -0.9f : along, column ? -along : 0.9f);
+			}
+			B.Obj("pivot_taptoset", h, column ? -2.1f : 0, column ? 0 : 2.1f);
 		}
 	}
 }

@@ -229,6 +229,15 @@ public class ServicesTests
 			Assert.Equal(new Vector3(0.7f, 0, 0), Base.currentRound().transform.position);
 			Assert.Equal(50f, GameObject.Find("hud_target_portrait").transform.position.x);
 			Assert.InRange(GameObject.Find("hud_target_landscape").transform.position.x, -Base.cameraWidth() / 2 - 0.01f, 0);
+			// each booster of the bar stands on the screen, and a touch at its pixel arms it
+			Vector3[] boosters = Host.Objects.Where(g => g.activeInHierarchy && g.GetComponent<Booster>() != null).Select(g => Camera.main.WorldToScreenPoint(g.transform.position)).ToArray();
+			Assert.Equal(5, boosters.Length);
+			Assert.All(boosters, p => Assert.True(p.x > 0 && p.x < Screen.width && p.y > 0 && p.y < Screen.height, p.ToString()));
+			Vector3 b4 = Camera.main.WorldToScreenPoint(Find("booster4").transform.position);
+			Player.Program.Run(FormattableString.Invariant($"drag {b4.x} {b4.y} {b4.x} {b4.y}"));
+			Assert.Equal(Phases.Booster4, Base.GamePhase);
+			Game.Tap("e5");
+			Assert.Equal(Phases.WaitUser, Base.GamePhase);
 
 			first = second = 0;
 			Host.SetOrientation(DeviceOrientation.FaceUp);	// lying on the table: no turn
