@@ -112,7 +112,5 @@ namespace Player
 			foreach (AnimationClip c in clips) a.AddClip(c, c.name);
 			return a;
 		}
-
-		public static Vector3 V(float x, float y, float z = 0) { return new Vector3(x, y, z); }
 	}
 }

@@ -35,8 +35,8 @@ namespace Player
 					case "--data": Environment.SetEnvironmentVariable("JFM_DATA", Path.GetFullPath(args[++i])); break;
 					case "--seed": Environment.SetEnvironmentVariable("JFM_SEED", args[++i]); break;
 					case "--levels": levels = args[++i]; break;
-					case "--quiet": case "-q": auto = false; break;
-					case "--help": case "-h":
+					case "--quiet": auto = false; break;
+					case "--help":
 						Console.WriteLine("usage: dotnet run --project player [-- [--data DIR] [--seed N] [--levels FILE] [--quiet] [SCRIPT]]");
 						Console.WriteLine("  (or the environment variables JFM_DATA, JFM_SEED, JFM_LEVELS)\n" + Help);
 						return 0;
@@ -77,9 +77,9 @@ namespace Player
 			string cmd = w[0].ToLowerInvariant();
 			switch (cmd)
 			{
-				case "quit": case "exit": case "q": return false;
+				case "quit": return false;
 				case "help": Console.WriteLine(Help); return true;
-				case "print": case "screen": case "p": Console.Write(ScreenText.Render()); return true;
+				case "print": Console.Write(ScreenText.Render()); return true;
 				case "wait":
 					Host.Run(float.Parse(w[1], CultureInfo.InvariantCulture));
 					break;

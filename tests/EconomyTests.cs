@@ -216,7 +216,7 @@ public class EconomyTests
 		Game.Tap("booster1");
 		Assert.Equal(Phases.Booster1, Base.GamePhase);
 		TapCell("a1");
-		Assert.True(Base.hudTarget().GetScore() > 0);
+		Assert.Equal(20, Base.hudTarget().GetScore());
 		Assert.Equal(0, Count("Booster1.xml"));
 		Assert.Equal("0", Text("booster1(Clone)", "text"));
 
@@ -259,7 +259,7 @@ public class EconomyTests
 		int score = Base.hudTarget().GetScore();
 		Game.Tap("booster3");
 		TapCell("d4");
-		Assert.True(Base.hudTarget().GetScore() > score);
+		Assert.Equal(score + 300, Base.hudTarget().GetScore());
 		foreach (int n in new[] { 2, 3, 4, 6 }) Assert.Equal(0, Count("Booster" + n + ".xml"));
 	}
 

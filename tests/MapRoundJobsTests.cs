@@ -83,7 +83,7 @@ public class MapRoundJobsTests
 
 		float y = Camera.main.transform.position.y;
 		Player.Program.Run("drag 360 900 360 300");
-		Assert.True(Camera.main.transform.position.y > y + 5);
+		Assert.Equal(7.2f, Camera.main.transform.position.y - y, 3);
 		Host.Run(1f);
 		Assert.Equal(Phases.WaitUser, Base.GamePhase);
 	}
@@ -124,10 +124,10 @@ public class MapRoundJobsTests
 		Game.Tap("b_play");
 		GameObject complete = Win();
 		int score = int.Parse(Text(GameObject.Find("Hud_moves"), "scorestext"));
-		Assert.True(score >= 50);
+		Assert.Equal(60, score);
 		Assert.Equal(score.ToString(), Text(complete, "text_score"));
 		Assert.Equal("Level 1", Text(complete, "textLevel"));
-		int stars = score >= 100 ? 2 : 1;
+		int stars = 1;
 		Assert.Equal(stars, Stars(complete, "star"));
 		Assert.Equal(score, Score(1));
 

@@ -232,7 +232,7 @@ public class ServicesTests
 			// each booster of the bar stands on the screen, and a touch at its pixel arms it
 			Vector3[] boosters = Host.Objects.Where(g => g.activeInHierarchy && g.GetComponent<Booster>() != null).Select(g => Camera.main.WorldToScreenPoint(g.transform.position)).ToArray();
 			Assert.Equal(5, boosters.Length);
-			Assert.All(boosters, p => Assert.True(p.x > 0 && p.x < Screen.width && p.y > 0 && p.y < Screen.height, p.ToString()));
+			Assert.All(boosters, p => Assert.True(p.x > 0 && p.x < Screen.width && p.y > 0 && p.y < Screen.height));
 			Vector3 b4 = Camera.main.WorldToScreenPoint(Find("booster4").transform.position);
 			Player.Program.Run(FormattableString.Invariant($"drag {b4.x} {b4.y} {b4.x} {b4.y}"));
 			Assert.Equal(Phases.Booster4, Base.GamePhase);

@@ -85,7 +85,7 @@ public class ChipBehaviour : MonoBehaviour {
 	public void AddCountChip() {
 		countChip++;
 		GameObject prefab = Base.gameController().combo_count_chip_text;
-		if (countText == null && prefab != null) {
+		if (countText == null) {
 			Vector3 pos = new Vector3(transform.position.x, transform.position.y, Base.zLayer(4));
 			countText = Instantiate(prefab, pos, Quaternion.identity) as GameObject;
 			countText.transform.parent = transform;

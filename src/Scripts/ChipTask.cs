@@ -19,7 +19,7 @@ public class ChipTask : MonoBehaviour {
 		countChip += count;
 		UpdateText();
 		// в раунде с боссом жизнь дракона идет за собранным
-		if (Base.currentRound().typround == RoundType.Boss && diff - GetCountChipDiff() > 0) {
+		if (diff - GetCountChipDiff() > 0) {
 			Base.hudMoves().CheckLifeDragon(diff - GetCountChipDiff());
 		}
 	}
@@ -37,9 +37,6 @@ public class ChipTask : MonoBehaviour {
 	}
 
 	void UpdateText() {
-		GameObject text = Base.getChildObjectByName(gameObject, "text");
-		if (text != null) {
-			text.GetComponent<TextMesh>().text = GetCountChipDiff().ToString();
-		}
+		Base.getChildObjectByName(gameObject, "text").GetComponent<TextMesh>().text = GetCountChipDiff().ToString();
 	}
 }

@@ -5,7 +5,6 @@ public class ChipPlus : ChipBehaviour {
     
     public GameObject particle;
 
-    
 	public override void DeleteChip(GameObject obj) {
 		ActivatePlus(obj);
 	}

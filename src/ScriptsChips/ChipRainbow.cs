@@ -5,7 +5,6 @@ public class ChipRainbow : ChipBehaviour {
     
     public GameObject particle;
 
-    
 	public override void DeleteChip(GameObject obj) {
 		ActivateRainbow(obj);
 	}

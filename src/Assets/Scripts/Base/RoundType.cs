@@ -1,4 +1,4 @@
 using UnityEngine;
 
 [System.Serializable]
-public enum RoundType {Simple, Boss, Scores, Sand, Crystal, Easy = Simple, Normal = Simple}
+public enum RoundType {Simple, Boss, Scores, Sand, Crystal, Easy = Simple}
