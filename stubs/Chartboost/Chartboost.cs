@@ -11,7 +11,6 @@ namespace ChartboostSDK
 {
 	public sealed class CBLocation
 	{
-		public static readonly CBLocation Default = new CBLocation("Default");
 		public static readonly CBLocation MainMenu = new CBLocation("Main Menu");
 		public static readonly CBLocation GameScreen = new CBLocation("Game Screen");
 		public static readonly CBLocation LevelComplete = new CBLocation("Level Complete");
@@ -42,8 +41,6 @@ namespace ChartboostSDK
 		{
 			SdkCallbacks.Later(delegate { cachedVideos.Add(location); });
 		}
-
-		public static bool hasRewardedVideo(CBLocation location) { return cachedVideos.Contains(location); }
 
 		public static void showRewardedVideo(CBLocation location)
 		{

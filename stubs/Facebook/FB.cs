@@ -14,7 +14,7 @@ namespace Facebook
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate(FBResult result);
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, DELETE }
 
 	// A class, not an enum: callers pass null for a plain request (an invite).
 	public class OGActionType
@@ -86,9 +86,10 @@ public sealed class FB
 		if (callback != null) callback(result);
 	}
 
-	static FBResult DialogError(int code, string message)
+	// The game looks for "error_code" in a dialog's answer.
+	static FBResult DialogError(string message)
 	{
-		return new FBResult(Json(new { error_code = code, error_message = message }), message);
+		return new FBResult(Json(new { error_code = 1, message = message }), message);
 	}
 
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
@@ -106,17 +107,17 @@ public sealed class FB
 		SdkCallbacks.Later(delegate {
 			FBProfile p = Profile();
 			FBResult result;
-			if (!IsInitialized) result = new FBResult("", "FB.Init() has not been called");
+			if (!IsInitialized) result = new FBResult("", "FB.Init has not run");
 			else if (p == null || p.player == null) result = new FBResult("", "No Facebook account on this phone (" + FBProfile.Path + ")");
-			else if (p.refuse_login) result = new FBResult(Json(new { is_logged_in = false, cancelled = true }), "Login refused by the user");
+			else if (p.refuse_login) result = new FBResult(Json(new { cancelled = true }), "The player refused the login");
 			else
 			{
 				foreach (string s in (scope ?? "").Split(','))
 					if (s.Trim() != "") p.permissions[s.Trim()] = p.decline.Contains(s.Trim()) ? "declined" : "granted";
 				p.logged_in = true;
-				if (string.IsNullOrEmpty(p.access_token)) p.access_token = "EAAB" + Guid.NewGuid().ToString("N");
+				if (string.IsNullOrEmpty(p.access_token)) p.access_token = Guid.NewGuid().ToString("N");
 				Save(p);
-				result = new FBResult(Json(new { is_logged_in = true, user_id = p.player.id, access_token = p.access_token }));
+				result = new FBResult(Json(new { id = p.player.id }));
 			}
 			Answer(callback, result, "login");
 		});
@@ -138,8 +139,8 @@ public sealed class FB
 		string error;
 		if (!IsLoggedIn)
 		{
-			error = "An active access token must be used to query information about the current user.";
-			result = new FBResult(FBProfile.Error(2500, error), error);
+			error = "Not logged in to Facebook";
+			result = new FBResult(FBProfile.Error(error), error);
 		}
 		else
 		{
@@ -156,25 +157,24 @@ public sealed class FB
 	                              string data = "", string title = "", FacebookDelegate callback = null)
 	{
 		if (actionType != null && string.IsNullOrEmpty(objectId))
-			throw new ArgumentNullException("objectId", "You cannot provide an actionType without an objectId");
+			throw new ArgumentNullException("objectId", "An ask or a gift (actionType) needs the id of what it is about (objectId)");
 		SdkCallbacks.Later(delegate {
 			FBProfile p = Profile();
 			FBResult result = null;
-			if (!IsLoggedIn) result = DialogError(2500, "Not logged in");
+			if (!IsLoggedIn) result = DialogError("Not logged in to Facebook");
 			else if (p.cancel_dialogs) result = new FBResult(Json(new { cancelled = true }));
-			else if (to == null || to.Length == 0) result = DialogError(100, "No recipients");
+			else if (to == null || to.Length == 0) result = DialogError("Nobody to send the request to");
 			else
 				foreach (string id in to)
 					if (!p.friends.Exists(u => u.id == id) && (actionType != null || !p.invitable_friends.Exists(u => u.id == id)))
-						result = DialogError(100, "Invalid recipient " + id);
+						result = DialogError(id + " is not among the player's friends");
 			if (result == null)
 			{
 				var req = new FBRequest { id = p.NewId(), message = message, action_type = actionType == null ? null : actionType.ToString(),
-					object_id = objectId, data = data, title = title, to = new List<string>(to),
-					created_time = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss+0000") };
+					object_id = objectId, data = data, title = title, to = new List<string>(to) };
 				p.sent_requests.Add(req);
 				Save(p);
-				result = new FBResult(Json(new { request = req.id.Split('_')[0], to = to }));
+				result = new FBResult(Json(new { id = req.id }));
 			}
 			Answer(callback, result, "request \"" + message + "\" to " + (to == null ? "" : string.Join(",", to)));
 		});
@@ -189,17 +189,16 @@ public sealed class FB
 		SdkCallbacks.Later(delegate {
 			FBProfile p = Profile();
 			FBResult result;
-			if (!IsLoggedIn) result = DialogError(2500, "Not logged in");
+			if (!IsLoggedIn) result = DialogError("Not logged in to Facebook");
 			else if (p.cancel_dialogs) result = new FBResult(Json(new { cancelled = true }));
 			else
 			{
 				var post = new FBPost { id = p.player.id + "_" + (p.next_id++), to = toId, link = link, name = linkName,
 					caption = linkCaption, description = linkDescription, picture = picture, source = mediaSource,
-					action_name = actionName, action_link = actionLink, reference = reference, properties = properties,
-					created_time = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss+0000") };
+					action_name = actionName, action_link = actionLink, reference = reference, properties = properties };
 				p.feed.Add(post);
 				Save(p);
-				result = new FBResult(Json(new { post_id = post.id }));
+				result = new FBResult(Json(new { id = post.id }));
 			}
 			Answer(callback, result, "feed \"" + linkName + "\"");
 		});
@@ -213,7 +212,7 @@ public sealed class FB
 			FBProfile p = Profile();
 			if (parts.Length == 2 && parts[1] == "picture" && p != null && p.Person(parts[0]) != null)
 				return new WebReply { bytes = blankPicture, text = "" };
-			return new WebReply { error = "404 Not Found", text = FBProfile.Error(803, "Unknown path " + url) };
+			return new WebReply { error = "404 Not Found", text = "" };
 		});
 	}
 

@@ -3,9 +3,8 @@
 // (Application.persistentDataPath). FB reads it on every call (so it may be edited while the game runs) and
 // writes back what the player does (login, permissions, requests sent, requests deleted, posts).
 //
-// Seeding: write <data folder>/fb_profile.json yourself, or point the environment variable JFM_FB_PROFILE at a
-// file of the same format; it is copied into the data folder when the data folder has no fb_profile.json yet.
-// No file, or a file without "player": every login is refused. Format (every key optional):
+// Seeding: write <data folder>/fb_profile.json yourself. No file, or a file without "player": every login is refused.
+// Format (every key optional):
 // {
 //   "player": {"id": "100001", "name": "Ann Smith"},          // the phone's Facebook user
 //   "refuse_login": false,                                    // true: the login dialog is refused (FBResult.Error)
@@ -13,12 +12,11 @@
 //   "cancel_dialogs": false,                                  // true: app request and feed dialogs are cancelled
 //   "friends": [{"id": "100002", "name": "Bob Brown"}],       // friends who play (me/friends)
 //   "invitable_friends": [{"id": "AVinv1", "name": "Cat Cole", "picture": "https://graph.facebook.com/AVinv1/picture"}],
-//   "apprequests": [{"from": {"id": "100002", "name": "Bob Brown"}, "message": "I give you life for beat a rounds",
-//                    "action_type": "send", "object_id": "", "data": ""}]   // requests sent to the player
+//   "apprequests": [{"from": {"id": "100002", "name": "Bob Brown"},
+//                    "message": "I give you life for beat a rounds"}]      // requests sent to the player
 // }
 // Written by FB: "logged_in", "access_token", "permissions" {name: "granted"|"declined"}, "sent_requests",
 // "feed", ids of requests ("<n>_<player id>") and "next_id".
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Encodings.Web;
@@ -35,14 +33,14 @@ namespace Facebook
 
 	public class FBRequest
 	{
-		public string id, message, action_type, object_id, data, title, created_time;
+		public string id, message, action_type, object_id, data, title;
 		public FBUser from;
 		public List<string> to;
 	}
 
 	public class FBPost
 	{
-		public string id, to, link, name, caption, description, picture, source, action_name, action_link, reference, created_time;
+		public string id, to, link, name, caption, description, picture, source, action_name, action_link, reference;
 		public Dictionary<string, string[]> properties;
 	}
 
@@ -68,23 +66,17 @@ namespace Facebook
 
 		public static string Path { get { return System.IO.Path.Combine(Application.persistentDataPath, "fb_profile.json"); } }
 
-		// The stored profile, or null when there is none (no file and no seed).
+		// The stored profile, or null when there is none.
 		public static FBProfile Load()
 		{
 			string path = Path;
-			if (!File.Exists(path))
-			{
-				string seed = Environment.GetEnvironmentVariable("JFM_FB_PROFILE");
-				if (string.IsNullOrEmpty(seed) || !File.Exists(seed)) return null;
-				File.Copy(seed, path);
-			}
+			if (!File.Exists(path)) return null;
 			FBProfile p = JsonSerializer.Deserialize<FBProfile>(File.ReadAllText(path), options);
 			bool changed = false;
 			foreach (FBRequest r in p.apprequests)
 				if (string.IsNullOrEmpty(r.id))
 				{
 					r.id = p.NewId();
-					r.created_time = r.created_time ?? DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss+0000");
 					changed = true;
 				}
 			if (changed) p.Save();
@@ -111,29 +103,21 @@ namespace Facebook
 		}
 
 		public static string Json(object o) { return JsonSerializer.Serialize(o, wire); }
-		public static string Error(int code, string message)
-		{
-			return Json(new { error = new { message = message, type = "OAuthException", code = code } });
-		}
+		public static string Error(string message) { return Json(new { error = message }); }
 
-		// Answers a Graph API call as graph.facebook.com would, from the stored profile. Returns the body;
-		// error is set when the body is a Graph error.
+		// Answers the Graph API calls the game makes, from the stored profile, with the keys the game reads.
+		// Returns the body; error is set when the body is an error.
 		public string Graph(string query, HttpMethod method, out string error)
 		{
 			error = null;
 			string path = query.Split('?')[0].Trim('/');
-			if (path.StartsWith("me/") || path == "me") path = player.id + path.Substring(2);
+			if (path.StartsWith("me/")) path = player.id + path.Substring(2);
 			string[] parts = path.Split('/');
-			string edge = parts.Length > 1 ? parts[1] : null;
-			if (method == HttpMethod.GET && parts.Length <= 2 && parts[0] == player.id)
+			if (method == HttpMethod.GET && parts.Length == 2 && parts[0] == player.id)
 			{
 				var data = new List<object>();
-				switch (edge)
+				switch (parts[1])
 				{
-					case null:
-						string[] names = player.name.Split(new[] { ' ' }, 2);
-						return Json(new { id = player.id, name = player.name, first_name = names[0],
-							last_name = names.Length > 1 ? names[1] : "" });
 					case "permissions":
 						foreach (var kv in permissions) data.Add(new { permission = kv.Key, status = kv.Value });
 						return Json(new { data = data });
@@ -146,36 +130,27 @@ namespace Facebook
 						if (Granted("user_friends"))
 							foreach (FBUser u in invitable_friends)
 								data.Add(new { id = u.id, name = u.name, picture = new { data = new {
-									is_silhouette = false, url = u.picture ?? "https://graph.facebook.com/" + u.id + "/picture" } } });
+									url = u.picture ?? "https://graph.facebook.com/" + u.id + "/picture" } } });
 						return Json(new { data = data });
 					case "apprequests":
 						foreach (FBRequest r in apprequests)
 							data.Add(new { id = r.id, from = r.from == null ? null : new { id = r.from.id, name = r.from.name },
-								to = new { id = player.id, name = player.name }, message = r.message,
-								action_type = string.IsNullOrEmpty(r.action_type) ? null : r.action_type,
-								@object = string.IsNullOrEmpty(r.object_id) ? null : new { id = r.object_id },
-								data = string.IsNullOrEmpty(r.data) ? null : r.data, created_time = r.created_time });
-						return Json(new { data = data });
-					case "feed":
-						foreach (FBPost post in feed) data.Add(post);
+								message = r.message });
 						return Json(new { data = data });
 				}
 			}
-			if (parts.Length == 1)
+			if (parts.Length == 1 && method == HttpMethod.DELETE)
 			{
 				FBRequest req = apprequests.Find(r => r.id == path);
-				if (req != null && method == HttpMethod.DELETE)
+				if (req != null)
 				{
 					apprequests.Remove(req);
 					Save();
-					return Json(new { success = true });
+					return Json(new { deleted = req.id });
 				}
-				FBUser u = Person(path);
-				if (method == HttpMethod.GET && u != null) return Json(new { id = u.id, name = u.name });
-				if (method == HttpMethod.GET && req != null) return Json(new { id = req.id, message = req.message });
 			}
-			error = "(#803) Some of the aliases you requested do not exist: " + path;
-			return Error(803, error);
+			error = "The stand-in has no answer for " + method + " " + query;
+			return Error(error);
 		}
 	}
 }

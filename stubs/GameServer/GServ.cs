@@ -1,7 +1,6 @@
 // Stands in for the game's own server "gserv" (the GameManager web API the code posts to at
 // https://alrotrogames.com/serv/api/gserv (Base.SMGurl), https://bridarel.com/serv/api/gserv and
-// https://api-host.example/serv/api/gserv). GServ.Register() answers those URLs through WebHosts on this machine;
-// the list comes from the environment variable JFM_GSERV_URLS (URLs separated by ',' or ';'), default the three.
+// https://api-host.example/serv/api/gserv). GServ.Register() answers them through WebHosts on this machine.
 // Every request is a form with one field "paramstr": "<op>,<idGame>,..." (see Answer). The answer is the body
 // Base.respDeserialize reads: {"resp":"<string>"} as application/json, or, with JFM_GSERV_FORMAT=xml,
 // <getmodel xmlns="http://schemas.datacontract.org/2004/07/GameManager.Controllers"><resp>..</resp></getmodel>.
@@ -18,20 +17,10 @@ namespace GameServer
 {
 	public static class GServ
 	{
-		public static readonly string[] DefaultUrls = {
+		public static readonly string[] Urls = {
 			"https://alrotrogames.com/serv/api/gserv",
 			"https://bridarel.com/serv/api/gserv",
 			"https://api-host.example/serv/api/gserv" };
-
-		public static string[] Urls
-		{
-			get
-			{
-				string urls = Environment.GetEnvironmentVariable("JFM_GSERV_URLS");
-				if (string.IsNullOrEmpty(urls)) return DefaultUrls;
-				return urls.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-			}
-		}
 
 		public static void Register()
 		{
@@ -80,7 +69,7 @@ namespace GameServer
 		{
 			bool xml = Environment.GetEnvironmentVariable("JFM_GSERV_FORMAT") == "xml";
 			string text = xml
-				? "<getmodel xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns=\"http://schemas.datacontract.org/2004/07/GameManager.Controllers\"><resp>"
+				? "<getmodel xmlns=\"http://schemas.datacontract.org/2004/07/GameManager.Controllers\"><resp>"
 				  + SecurityElement.Escape(resp) + "</resp></getmodel>"
 				: JsonSerializer.Serialize(new { resp = resp });
 			var reply = new WebReply { text = text, bytes = Encoding.UTF8.GetBytes(text) };
@@ -125,10 +114,6 @@ namespace GameServer
 				case "2":  // 2,game,fbid,level,score -> keep the best score
 					KeepScore(store.Scores(game, p[2]), int.Parse(p[3]), int.Parse(p[4]));
 					return "true";
-				case "3":  // 3,game,fbid,level -> score
-					int one;
-					store.ScoresRead(game, p[2]).TryGetValue(int.Parse(p[3]).ToString(), out one);
-					return one.ToString();
 				case "4":  // 4,game,part,fbid -> the 100 scores of levels (part-1)*100+1 ..
 				{
 					int first = (int.Parse(p[2]) - 1) * 100;
@@ -191,9 +176,6 @@ namespace GameServer
 					foreach (string name in p[3].Split(';')) marks.Add(name + ":" + (invited.Contains(name) ? 1 : 0));
 					return string.Join(";", marks);
 				}
-				case "15": // 15,game,id,email,first,last,gender,link,locale,name,tz,updated,verified,device
-					store.users[p[2]] = new List<string>(p).GetRange(3, p.Length - 3);
-					return "true";
 			}
 			return null;
 		}

@@ -1,19 +1,16 @@
 // Stands in for the database of the game's server "gserv" (GServ.cs): <data folder>/gserv.json
-// (Application.persistentDataPath). Seeding: write that file, or point the environment variable JFM_GSERV_SEED at a
-// file of the same format; it is copied into the data folder when there is no gserv.json yet. Without either, the
-// store starts with the values the game itself writes on its first run (DataController.createAdv*Xml,
-// createAddParams...). Format (game id "2" = Juice Fruit Mania; every key optional):
+// (Application.persistentDataPath). Seeding: write that file. Without it, the store starts with the values the game
+// itself writes on its first run (DataController.createAdv*Xml, createAddParams...). Format (game id "2" = Juice Fruit
+// Mania; every key optional):
 // {
 //   "ads":        {"2": {"1": "100,4,100", "2": "100,4,100", "3": "100,4,100"}},  // op 1: per ad place, "P,ops..,weights.."
 //   "ads_self":   {"2": {"1": "1,100", "2": "1,100", "3": "1,100"}},              // op 12: own ads "game ids..,weights.."
 //   "ad_urls":    {"1": ["market://details?id=...", "..."]},                      // op 13: store url per game id (index id-1)
 //   "ad_banners": ["ad_candy.png"],                                               // op 14
 //   "params":     {"2": {"adv_from_level": "5", "engagement_from_level": "10"}},  // op 18
-//   "scores":     {"2": {"<fb id>": {"<level>": 1234}}},                          // ops 2/3/4/7 keep, 5/6 rank
-//   "invites":    {"2": {"<fb id>": ["<name as Base.GetUnicodeString>", ...]}},   // op 23 keeps, 24 reads
-//   "users":      {"<fb id>": ["email", "first name", ...]}                       // op 15 keeps
+//   "scores":     {"2": {"<fb id>": {"<level>": 1234}}},                          // ops 2/7 keep, 4 reads, 5/6 rank
+//   "invites":    {"2": {"<fb id>": ["<name as Base.GetUnicodeString>", ...]}}    // op 23 keeps, 24 reads
 // }
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Encodings.Web;
@@ -30,7 +27,6 @@ namespace GameServer
 		public Dictionary<string, Dictionary<string, string>> @params = new Dictionary<string, Dictionary<string, string>>();
 		public Dictionary<string, Dictionary<string, Dictionary<string, int>>> scores = new Dictionary<string, Dictionary<string, Dictionary<string, int>>>();
 		public Dictionary<string, Dictionary<string, List<string>>> invites = new Dictionary<string, Dictionary<string, List<string>>>();
-		public Dictionary<string, List<string>> users = new Dictionary<string, List<string>>();
 
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true,
 			ReadCommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true,
@@ -41,12 +37,7 @@ namespace GameServer
 		public static GServStore Load()
 		{
 			string path = Path;
-			if (!File.Exists(path))
-			{
-				string seed = Environment.GetEnvironmentVariable("JFM_GSERV_SEED");
-				if (!string.IsNullOrEmpty(seed) && File.Exists(seed)) File.Copy(seed, path);
-				else FirstRun().Save();
-			}
+			if (!File.Exists(path)) FirstRun().Save();
 			return JsonSerializer.Deserialize<GServStore>(File.ReadAllText(path), options);
 		}
 

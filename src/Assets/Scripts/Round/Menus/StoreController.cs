@@ -8,12 +8,10 @@ public class StoreController : MonoBehaviour {
 	
 	void OnEnable() {
 		OpenIABEventManager.purchaseSucceededEvent += purchaseSucceeded;
-		OpenIABEventManager.purchaseFailedEvent += purchaseFailed;
 	}
 	
 	void OnDisable() {
 		OpenIABEventManager.purchaseSucceededEvent -= purchaseSucceeded;
-		OpenIABEventManager.purchaseFailedEvent -= purchaseFailed;
 	}
 	
 	void Start () {
@@ -28,10 +26,6 @@ public class StoreController : MonoBehaviour {
 		int num = int.Parse(purchase.Sku.Replace("coins", ""));
 		OpenIAB.consumeProduct(purchase);
 		Base.dataController().SetCoinsCount(coins[num - 1], SetCoinsCountCallback);
-	}
-	
-	void purchaseFailed(int errorCode, string error) {
-		Debug.Log("purchase failed: " + error);
 	}
 	
 	void SetCoinsCountCallback(DataResult sdata) {
