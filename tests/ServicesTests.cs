@@ -268,7 +268,7 @@ public class ServicesTests
 		Write("Scores.xml", "<score><levels>" + string.Concat(Enumerable.Range(1, 100).Select(i => "<level>" + (i == 1 ? 90 : 0) + "</level>")) + "</levels></score>");
 		Write("AdvUrl.xml", "<adv><urls><url>market://details?id=candy</url><url>market://details?id=juice</url></urls></adv>");
 		Write("Engagement.xml", "<engagement><param /><date>" + DateTime.Now.AddHours(-7) + "</date></engagement>");
-		UnityEngine.Random.seed = 1;
+		for (int i = 0; i < 3; i++) UnityEngine.Random.Range(0, 3);	// three draws of the seeded numbers bring the rate-us prompt next
 		Game.Tap("b_play");
 		Assert.Equal(1, Open("m_rate_us"));
 		Game.Tap("b_rateus");

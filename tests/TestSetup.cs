@@ -22,8 +22,8 @@ static class Game
 		Directory.CreateDirectory(Data);
 		if (fbProfile != null) File.WriteAllText(Path.Combine(Data, "fb_profile.json"), fbProfile);
 		Environment.SetEnvironmentVariable("JFM_DATA", Data);
+		Environment.SetEnvironmentVariable("JFM_SEED", "7");
 		Host.Reset();
-		UnityEngine.Random.seed = 7;
 		FB.Reset();
 		OnePF.OpenIAB.Reset();
 		ChartboostSDK.Chartboost.Shown.Clear();

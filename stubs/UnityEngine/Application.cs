@@ -8,7 +8,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { WindowsEditor, Android }
 
 	public static class Application
 	{
@@ -29,7 +29,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { Engine.pendingLevel = name; }
 		public static void LoadLevel(int index) { Engine.pendingLevel = Host.Scenes[index]; }
 		public static bool isMobilePlatform { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static void OpenURL(string url) { Host.Opened.Add(url); Console.WriteLine("[OpenURL] " + url); }
@@ -91,8 +90,7 @@ namespace UnityEngine
 			int seed;
 			return int.TryParse(s, out seed) ? new System.Random(seed) : new System.Random();
 		}
-		public static int seed { set { rng = new System.Random(value); } }
-		public static float value { get { return (float)rng.NextDouble(); } }
+		internal static void Reset() { rng = Make(); }
 		public static int Range(int min, int max) { return max > min ? min + rng.Next(max - min) : min; }
 		public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }
 	}
@@ -101,16 +99,12 @@ namespace UnityEngine
 	{
 		public static float time { get { return Engine.inFixed ? Engine.fixedTime : Engine.time; } }
 		public static float deltaTime { get { return Engine.inFixed ? Engine.FixedTime : Engine.FrameTime; } }
-		public static float fixedDeltaTime { get { return Engine.FixedTime; } }
-		public static int frameCount { get { return Engine.frame; } }
-		public static float realtimeSinceStartup { get { return Engine.time; } }
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
 		public static void LogError(object message)
 		{
 			Console.Error.WriteLine("Error: " + message);

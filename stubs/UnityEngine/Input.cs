@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.dll): Input (touches as the host sets them; the mouse is simulated
 // from the first touch, as Unity does on a phone), Screen, Camera (orthographic), Physics (raycasts, rigidbodies,
-// trigger enters), Collider, BoxCollider, SphereCollider, Rigidbody, Ray, RaycastHit.
+// trigger enters), Collider, BoxCollider, Rigidbody, Ray, RaycastHit.
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
 
 	public struct Touch
 	{
@@ -20,7 +20,6 @@ namespace UnityEngine
 		public Vector2 position { get { return pos; } }
 		public Vector2 deltaPosition { get { return delta; } }
 		public float deltaTime { get { return dt; } }
-		public int tapCount { get { return 1; } }
 		public TouchPhase phase { get { return ph; } }
 	}
 
@@ -58,8 +57,6 @@ namespace UnityEngine
 
 		public static int touchCount { get { return list.Count; } }
 		public static Touch GetTouch(int index) { return list[index]; }
-		public static Touch[] touches { get { return list.ToArray(); } }
-		public static bool multiTouchEnabled { get { return true; } }
 
 		public static Vector3 mousePosition { get { return mouse; } }
 		static bool Phase(int button, Func<TouchPhase, bool> test) { return button == 0 && list.Count > 0 && test(list[0].ph); }
@@ -98,8 +95,7 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		public bool orthographic = true;
-		public float orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
-		public Color backgroundColor = Color.black;
+		public float orthographicSize = 5f, nearClipPlane = 0.3f, depth;
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -143,7 +139,6 @@ namespace UnityEngine
 		public Vector3 origin { get { return o; } set { o = value; } }
 		public Vector3 direction { get { return d; } set { d = value.normalized; } }
 		public Vector3 GetPoint(float distance) { return o + d * distance; }
-		public override string ToString() { return "Origin: " + o + ", Dir: " + d; }
 	}
 
 	public struct RaycastHit
@@ -196,56 +191,20 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
-		internal float WorldRadius
-		{
-			get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); }
-		}
-		public override Bounds bounds { get { float r = WorldRadius; return new Bounds(WorldCenter, new Vector3(r, r, r) * 2); } }
-		internal override bool Hit(Ray ray, out float dist)
-		{
-			dist = 0;
-			Vector3 m = ray.origin - WorldCenter;
-			float r = WorldRadius, b = Vector3.Dot(m, ray.direction), c = Vector3.Dot(m, m) - r * r;
-			if (c <= 0 || b > 0) return false;
-			float disc = b * b - c;
-			if (disc < 0) return false;
-			dist = -b - Mathf.Sqrt(disc);
-			return true;
-		}
-	}
-
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
-	// mass 1 and no gravity unless set; moved in the fixed steps
+	// mass 1 and no gravity; moved in the fixed steps
 	public sealed class Rigidbody : Component
 	{
 		public Vector3 velocity;
 		public float mass = 1f, drag;
-		public bool useGravity, isKinematic;
+		public bool isKinematic;
 		[NonSerialized] Vector3 force;
 
-		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-		public void AddForce(Vector3 f, ForceMode mode)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force: force += f; break;
-				case ForceMode.Acceleration: force += f * mass; break;
-				case ForceMode.Impulse: velocity += f / mass; break;
-				default: velocity += f; break;
-			}
-		}
+		public void AddForce(Vector3 f) { force += f; }
 		internal void Integrate(float dt)
 		{
 			if (!isKinematic)
 			{
-				velocity += (force / mass + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
+				velocity += force / mass * dt;
 				velocity *= Mathf.Clamp01(1f - drag * dt);
 				transform.position += velocity * dt;
 			}
@@ -256,7 +215,6 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = ~0;
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		internal static readonly HashSet<long> touching = new HashSet<long>();
 
 		static List<Collider> Colliders(List<Rigidbody> bodies)
@@ -319,7 +277,7 @@ namespace UnityEngine
 					if (j == i || rbs[j] == rbs[i] || (!cols[i].isTrigger && !cols[j].isTrigger)) continue;
 					int a = Math.Min(cols[i].id, cols[j].id), b = Math.Max(cols[i].id, cols[j].id);
 					long key = ((long)a << 32) | (uint)b;
-					if (now.Contains(key) || !Overlap(cols[i], bounds[i], cols[j], bounds[j])) continue;
+					if (now.Contains(key) || !Overlap(bounds[i], bounds[j])) continue;
 					now.Add(key);
 					if (!touching.Contains(key)) enters.Add(new KeyValuePair<Collider, Collider>(cols[i], cols[j]));
 				}
@@ -329,22 +287,8 @@ namespace UnityEngine
 			foreach (var p in enters) { Deliver(p.Key, p.Value); Deliver(p.Value, p.Key); }
 		}
 
-		static bool Overlap(Collider a, Bounds ba, Collider b, Bounds bb)
+		static bool Overlap(Bounds ba, Bounds bb)
 		{
-			var sa = a as SphereCollider;
-			var sb = b as SphereCollider;
-			if (sa != null && sb != null)
-			{
-				float r = sa.WorldRadius + sb.WorldRadius;
-				return (sa.WorldCenter - sb.WorldCenter).sqrMagnitude < r * r;
-			}
-			if (sa != null || sb != null)
-			{
-				SphereCollider s = sa ?? sb;
-				Bounds box = sa != null ? bb : ba;
-				float r = s.WorldRadius;
-				return (box.ClosestPoint(s.WorldCenter) - s.WorldCenter).sqrMagnitude < r * r;
-			}
 			return Axis(ba.min.x, ba.max.x, bb.min.x, bb.max.x) && Axis(ba.min.y, ba.max.y, bb.min.y, bb.max.y)
 				&& Axis(ba.min.z, ba.max.z, bb.min.z, bb.max.z);
 		}

@@ -14,10 +14,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { Engine.AddTimer(this, methodName, time, 0f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddTimer(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.timers.RemoveAll(t => t.mb == this); }
 		public void CancelInvoke(string methodName) { Engine.timers.RemoveAll(t => t.mb == this && t.name == methodName); }
-		public bool IsInvoking() { return Engine.timers.Exists(t => t.mb == this); }
-		public bool IsInvoking(string methodName) { return Engine.timers.Exists(t => t.mb == this && t.name == methodName); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -29,10 +26,9 @@ namespace UnityEngine
 				if (typeof(IEnumerator).IsAssignableFrom(m.ReturnType) && (n == 0 || (n == 1 && value != null)))
 					return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, n == 0 ? null : new[] { value }));
 			}
-			Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+			Debug.LogError("StartCoroutine: " + GetType().Name + " has no method " + methodName + " that returns an IEnumerator and takes no value (or one, when a value is given)");
 			return null;
 		}
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -164,7 +160,7 @@ namespace UnityEngine
 			if (!g.destroyed && g.activeInHierarchy)
 				foreach (Component c in g.components.ToArray())
 					if (c is MonoBehaviour && !c.destroyed) any |= CallMessage(c, name, hasArg, arg);
-			if (!any && require) Debug.LogError("SendMessage " + name + " has no receiver! (" + g.name + ")");
+			if (!any && require) Debug.LogError("SendMessage: no active script on " + g.name + " has a method " + name + ", and the message asked for one");
 		}
 
 		static void Broadcast(string name, object arg)
@@ -215,7 +211,7 @@ namespace UnityEngine
 				if (next.repeat > 0) next.at += next.repeat; else timers.Remove(next);
 				if (next.mb.destroyed) { timers.Remove(next); continue; }
 				MethodInfo m = Array.Find(Methods(next.mb.GetType(), next.name), x => x.GetParameters().Length == 0);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + next.mb.GetType().Name + "." + next.name + " couldn't be called.");
+				if (m == null) Debug.LogError("Invoke: " + next.mb.GetType().Name + " has no method " + next.name + " without parameters to call");
 				else Run(next.mb, m, null);
 			}
 		}
@@ -223,10 +219,10 @@ namespace UnityEngine
 		// ---- coroutines ----
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
 		{
-			if (routine == null) throw new NullReferenceException("routine is null");
+			if (routine == null) throw new NullReferenceException("StartCoroutine was given null instead of an IEnumerator");
 			if (!mb.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+				Debug.LogError("StartCoroutine: " + mb.name + " is inactive, so no coroutine starts on it");
 				return null;
 			}
 			var co = new Coroutine { owner = mb };
@@ -282,9 +278,9 @@ namespace UnityEngine
 		internal static void Destroy(Object o, float delay)
 		{
 			if (Object.IsNull(o)) return;
-			if (o is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
+			if (o is Transform) { Debug.LogError("Destroy: a Transform goes only with its GameObject; destroy " + o.name + " itself"); return; }
 			GameObject g = o as GameObject ?? (o as Component)?.gameObject;
-			if (g != null && g.isAsset) { Debug.LogError("Destroying assets is not permitted to avoid data loss."); return; }
+			if (g != null && g.isAsset) { Debug.LogError("Destroy: " + g.name + " is a prefab, not in the scene; destroy a clone of it instead"); return; }
 			doomed.Add(new KeyValuePair<Object, float>(o, time + delay));
 		}
 
@@ -292,7 +288,7 @@ namespace UnityEngine
 		{
 			if (Object.IsNull(o)) return;
 			if (o is GameObject g) Kill(g);
-			else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed.");
+			else if (o is Transform) Debug.LogError("DestroyImmediate: a Transform goes only with its GameObject; destroy " + o.name + " itself");
 			else if (o is Component c)
 			{
 				if (c is MonoBehaviour mb) Finish(mb);
@@ -377,7 +373,7 @@ namespace UnityEngine
 			int index = Host.Scenes == null ? -1 : Array.IndexOf(Host.Scenes, name);
 			if (index < 0 && Host.Scenes != null && Host.Scenes.Length > 0)
 			{
-				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				Debug.LogError("LoadLevel: there is no scene " + name + " in Host.Scenes, the build order; nothing is loaded");
 				return;
 			}
 			foreach (GameObject g in scene.ToArray())
@@ -407,6 +403,7 @@ namespace UnityEngine
 			Host.Errors.Clear();
 			Resources.assets.Clear();
 			Screen.Reset();
+			Random.Reset();
 		}
 	}
 

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		public virtual string name { get { return objName; } set { objName = value; } }
 		public int GetInstanceID() { return id; }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+		public override string ToString() { return GetType().Name + " '" + name + "'"; }
 
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -53,7 +53,7 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
+		public GameObject() : this("GameObject") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -98,12 +98,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public T[] GetComponents<T>() where T : Component
-		{
-			var r = new List<T>();
-			foreach (Component c in components) if (c is T) r.Add((T)c);
-			return r.ToArray();
-		}
 		// Unity 4: only active objects are searched
 		public Component GetComponentInChildren(Type t)
 		{
@@ -157,10 +151,6 @@ namespace UnityEngine
 			foreach (GameObject g in Engine.scene) if (!g.destroyed && g.tag == tag && g.activeInHierarchy) return g;
 			return null;
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.scene.FindAll(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray();
-		}
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -175,7 +165,6 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return go.tag == t; }
 		public Component GetComponent(Type t) { return go.GetComponent(t); }
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
@@ -218,8 +207,6 @@ namespace UnityEngine
 			get { return parentT == null ? lrot : parentT.rotation * lrot; }
 			set { lrot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return lrot.eulerAngles; } set { lrot = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -235,7 +222,6 @@ namespace UnityEngine
 			Vector3 q = Quaternion.Inverse(lrot) * ((parentT == null ? p : parentT.InverseTransformPoint(p)) - lpos);
 			return new Vector3(Div(q.x, lscale.x), Div(q.y, lscale.y), Div(q.z, lscale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
@@ -261,8 +247,6 @@ namespace UnityEngine
 		internal void Detach() { if (parentT != null) parentT.children.Remove(this); parentT = null; }
 
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 		public Transform Find(string name)
 		{
 			Transform t = this;
@@ -273,7 +257,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 
@@ -284,7 +267,7 @@ namespace UnityEngine
 
 		internal static Object Instantiate(Object original, bool place, Vector3 pos, Quaternion rot)
 		{
-			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+			if (Object.IsNull(original)) throw new ArgumentException("Instantiate was given null or a destroyed object: there is nothing to copy");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			if (src == null) return original; // assets (sprites, clips, textures) are shared
 			var map = new Dictionary<Object, Object>();

@@ -14,15 +14,13 @@ namespace UnityEngine
 		bool on = true;
 		public Material sharedMaterial;
 		[NonSerialized] bool ownMaterial;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public bool enabled { get { return on; } set { on = value; } }
 		// like Unity, the first use gives this renderer its own copy of the shared material
 		public Material material
 		{
 			get
 			{
-				if (!ownMaterial) { sharedMaterial = sharedMaterial == null ? new Material("Default-Material") : new Material(sharedMaterial); ownMaterial = true; }
+				if (!ownMaterial) { sharedMaterial = sharedMaterial == null ? new Material("default") : new Material(sharedMaterial); ownMaterial = true; }
 				return sharedMaterial;
 			}
 			set { sharedMaterial = value; ownMaterial = true; }
@@ -74,8 +72,6 @@ namespace UnityEngine
 	{
 		public string text = "";
 		public Color color = Color.white;
-		public int fontSize;
-		public float characterSize = 1f;
 	}
 
 	// ---- audio (silent) ----
@@ -91,8 +87,8 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool mute, loop;
+		public float pitch = 1f;
+		public bool loop;
 		[NonSerialized] bool playing;
 		[NonSerialized] float endTime;
 
@@ -102,7 +98,6 @@ namespace UnityEngine
 			playing = true;
 			endTime = Time.time + clip.length / (pitch == 0 ? 1 : Mathf.Abs(pitch));
 		}
-		public void PlayOneShot(AudioClip c) { }
 		public void Stop() { playing = false; }
 		public bool isPlaying { get { return playing && enabled && gameObject.activeInHierarchy && (loop || Time.time < endTime); } }
 	}
@@ -112,10 +107,6 @@ namespace UnityEngine
 	{
 		public float time;
 		public string functionName;
-		public int intParameter;
-		public float floatParameter;
-		public string stringParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public sealed class AnimationClip : Object
@@ -230,11 +221,7 @@ namespace UnityEngine
 						if (ps.Length > 1) continue;
 						Type pt = ps.Length == 0 ? null : ps[0].ParameterType;
 						if (pt == null) { if (m == null) m = x; continue; }
-						if (pt == typeof(int)) arg = e.intParameter;
-						else if (pt == typeof(float)) arg = e.floatParameter;
-						else if (pt == typeof(string)) arg = e.stringParameter;
-						else if (pt == typeof(AnimationEvent)) arg = e;
-						else if (typeof(Object).IsAssignableFrom(pt)) arg = e.objectReferenceParameter;
+						if (pt == typeof(AnimationEvent)) arg = e;
 						else continue;
 						m = x;
 						break;
@@ -243,7 +230,7 @@ namespace UnityEngine
 					any = true;
 					Engine.Run(c, m, m.GetParameters().Length == 0 ? null : new[] { arg });
 				}
-			if (!any) Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver! (" + g.name + ")");
+			if (!any) Debug.LogError("Animation event: no active script on " + g.name + " has a method " + e.functionName + " (taking nothing or an AnimationEvent)");
 		}
 	}
 
@@ -282,7 +269,7 @@ namespace UnityEngine
 			AnimationClip c = GetClip(animation);
 			if (c == null)
 			{
-				Debug.LogError("The animation state " + animation + " could not be played because it couldn't be found!");
+				Debug.LogError("Animation.Play: " + name + " has no clip named " + animation + "; nothing plays");
 				return false;
 			}
 			player = ClipPlayer.Start(this, c, player);
@@ -290,7 +277,6 @@ namespace UnityEngine
 		}
 		public void Stop() { if (player != null) player.Stop(); }
 		public bool isPlaying { get { return player != null && player.Playing; } }
-		public bool IsPlaying(string name) { return isPlaying && player.clip == GetClip(name); }
 	}
 
 	public sealed class Animator : Behaviour, IAutoPlay
@@ -331,11 +317,5 @@ namespace UnityEngine
 			State s = states.Find(x => x.parameter == name && x.value == value);
 			if (s != null) player = ClipPlayer.Start(this, s.clip, player);
 		}
-		public bool GetBool(string name) { return Get(name) != 0; }
-		public void SetBool(string name, bool value) { SetInteger(name, value ? 1 : 0); }
-		public float GetFloat(string name) { return Get(name); }
-		public void SetFloat(string name, float value) { Set(name, value); }
-		// host side: the clip of the state now playing, or null
-		public AnimationClip playingClip { get { return player != null && player.Playing ? player.clip : null; } }
 	}
 }

@@ -74,7 +74,6 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return reply != null; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return reply == null ? null : reply.error; } }
 		public string text { get { return reply == null ? null : reply.text; } }
 		public byte[] bytes { get { return reply == null ? null : reply.bytes; } }
