@@ -221,8 +221,8 @@ namespace UnityEngine
 						if (ps.Length > 1) continue;
 						Type pt = ps.Length == 0 ? null : ps[0].ParameterType;
 						if (pt == null) { if (m == null) m = x; continue; }
-						if (pt == typeof(AnimationEvent)) arg = e;
-						else continue;
+						if (pt != typeof(AnimationEvent)) continue;
+						arg = e;
 						m = x;
 						break;
 					}
@@ -283,7 +283,7 @@ namespace UnityEngine
 	{
 		sealed class State { public string parameter; public int value; public AnimationClip clip; }
 		List<State> states = new List<State>();
-		[NonSerialized] Dictionary<string, float> values;
+		[NonSerialized] Dictionary<string, int> values;
 		[NonSerialized] ClipPlayer player;
 		[NonSerialized] bool live;
 		// enabled: plays the state of its parameters' current values (0 until set)
@@ -301,18 +301,12 @@ namespace UnityEngine
 			states.Add(new State { parameter = parameter, value = value, clip = clip });
 		}
 
-		float Get(string name) { float v; return values != null && values.TryGetValue(name, out v) ? v : 0f; }
-		void Set(string name, float v)
-		{
-			if (values == null) values = new Dictionary<string, float>();
-			values[name] = v;
-		}
-
-		public int GetInteger(string name) { return (int)Get(name); }
+		public int GetInteger(string name) { int v; return values != null && values.TryGetValue(name, out v) ? v : 0; }
 		public void SetInteger(string name, int value)
 		{
 			bool changed = GetInteger(name) != value;
-			Set(name, value);
+			if (values == null) values = new Dictionary<string, int>();
+			values[name] = value;
 			if (!changed) return;
 			State s = states.Find(x => x.parameter == name && x.value == value);
 			if (s != null) player = ClipPlayer.Start(this, s.clip, player);
