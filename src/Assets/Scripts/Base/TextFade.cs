@@ -44,11 +44,13 @@ public class TextFade : MonoBehaviour
 
 		if (fadeinout && !fadein)
 		{
+			fadeinout = false;
 			Invoke ("FadeOutActive", delay);
 		}
 
 		if (fadeoutin && !fadeout)
 		{
+			fadeoutin = false;
 			Invoke ("FadeInActive", delay);
 		}
 	}

@@ -415,7 +415,7 @@ public class Round : MonoBehaviour {
 				}
 			    else if (!IsTaskDone() && IsMovesDone())
 				{
-					if (!MatchesExists()) 
+					if (!MatchesExists() && Base.GamePhase != Phases.Nomatches) 
 					{
 						CreateNoMatchesText();
 						ShuffleChips();
@@ -427,7 +427,7 @@ public class Round : MonoBehaviour {
 					    Base.sendMessageToObject("InterfaceController","OpenOutOfMoves");
 					}
 				}
-				else if (!MatchesExists())
+				else if (!MatchesExists() && Base.GamePhase != Phases.Nomatches)
 				{
 					CreateNoMatchesText();
 					ShuffleChips();
@@ -486,6 +486,7 @@ public class Round : MonoBehaviour {
 			}
 
 			if (Base.GamePhase == Phases.ManiaTimeActivateMovesEnd && animdelay.Count == 0) {
+				Base.GamePhase = Phases.ManiaTimeActivateMovesStart;
 				StartCoroutine(DetonateBombDin());
 			}
 		}
@@ -1290,7 +1291,7 @@ public class Round : MonoBehaviour {
 		return false;
 	}
 	
-	void ShuffleChips()
+	void ShuffleChips(int tries = 0)
 	{
 		List<GameObject> movablechips = new List<GameObject>();
 		List<GameObject> randchips = new List<GameObject>();
@@ -1319,9 +1320,9 @@ public class Round : MonoBehaviour {
 				randchips.RemoveAt(0);
 			}
 		}
-		if (!MatchesExists() || CombinationsExits())
+		if ((!MatchesExists() || CombinationsExits()) && tries < 100)
 		{
-			ShuffleChips();
+			ShuffleChips(tries + 1);
 		}
 		else
 		{
@@ -1413,7 +1414,7 @@ public class Round : MonoBehaviour {
 	{
         int cur = Random.Range(0, cells.Length);
         GameObject chipCell = cells[cur].curObjLayers[1];
-        while(chipCell != null && (chipCell.GetComponent<ChipBehaviour>().typeChip != TypeChip.ChipSimple || cells[cur].stateCell != Cell.fieldEnum.Normal || cellsmania.Contains(cur))){
+        while(chipCell == null || (chipCell.GetComponent<ChipBehaviour>().typeChip != TypeChip.ChipSimple || cells[cur].stateCell != Cell.fieldEnum.Normal || cellsmania.Contains(cur))){
             cur = Random.Range(0, cells.Length);
             chipCell = cells[cur].curObjLayers[1];
         }
@@ -2563,7 +2564,7 @@ public class Round : MonoBehaviour {
 			{
 				return false;
 			}
-		    if (ExistsChip (indupright) && !(PossibleFill(indupright, CellDirect.CellDownRight)) || !ExistsChip(indupright))
+		    if (ExistsChip (indupright) && !(PossibleFill(indupright, CellDirect.CellDownLeft)) || !ExistsChip(indupright))
 		    {
                 return false; 
 		    }
