@@ -345,7 +345,7 @@ public partial class SetLevel {
 			{
 				res = voodoocellto[k];
 				voodoo.Remove(cell_cur);
-				voodoocellto.Remove(res);
+				voodoocellto.RemoveAt(k);
 			}
 		}
 
@@ -614,9 +614,10 @@ public partial class SetLevel {
 	public static void setChipsMoveStateAll (int state)
 	{
 		int count = ChipsMoveState.Count;
+		List<int> idchips = new List<int>(ChipsMoveState.Keys);
 		for (int i = 0;i < count; i++)
 		{
-			ChipsMoveState[i] = state;
+			ChipsMoveState[idchips[i]] = state;
 		}
 	}
 	
@@ -1055,9 +1056,9 @@ public partial class SetLevel {
 	
 	public static void setTaskNumCur(int numb)
 	{
-		int res = tasknumcur[1]; 
-		tasknumcur[1] = tasknumcur[1] + numb;
-		res = tasknumcur[1];
+		int res = tasknumcur[numb]; 
+		tasknumcur[numb] = tasknumcur[numb] + 1;
+		res = tasknumcur[numb];
 		
 	}
 	
@@ -1238,7 +1239,7 @@ public partial class SetLevel {
 		Ray ray = new Ray();
 		if (Application.platform == RuntimePlatform.WindowsEditor)
 		{
-			if (Input.GetMouseButton(0))
+			if (Input.GetMouseButtonUp(0))
 			{
 				ray = cam.ScreenPointToRay (Input.mousePosition);
 			}

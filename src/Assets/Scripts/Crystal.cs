@@ -18,6 +18,8 @@ public class Crystal : MonoBehaviour
 	private float lerpAmount;
 	private float startTime;
 	private float journeyLength;
+	private float startTimeScale;
+	private float journeyLengthScale;
 	private float destY;
 
 	List<int> ChipFromCellLocal = new List<int> ();	
@@ -351,9 +353,9 @@ public class Crystal : MonoBehaviour
 		// smooth scaling, destroy after scaling to zero
 		if (isScaling == 1) {
 			SetLevel.setGemm (int.Parse (chip.gameObject.tag), 1);
-			float distCovered = (Time.time - startTime) * speedscale;
-			if (journeyLength != 0.0f) {
-				float fracJourney = distCovered / journeyLength;
+			float distCovered = (Time.time - startTimeScale) * speedscale;
+			if (journeyLengthScale != 0.0f) {
+				float fracJourney = distCovered / journeyLengthScale;
 				transform.localScale = Vector3.Lerp(spriteStartScale, newScale, fracJourney);
 			}
 			if (transform.localScale == newScale) {
@@ -513,9 +515,9 @@ public class Crystal : MonoBehaviour
 
 	void smoothScaling ()
 	{
-		startTime = Time.time;
+		startTimeScale = Time.time;
 		spriteStartScale = transform.localScale;
-		journeyLength = Vector3.Distance (spriteStartScale, newScale);
+		journeyLengthScale = Vector3.Distance (spriteStartScale, newScale);
 		isScaling = 1;
 	}
 

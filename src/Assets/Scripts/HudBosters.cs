@@ -223,6 +223,7 @@ public class HudBosters : MonoBehaviour {
 		foreach(GameObject go in targetbooster){
 			Destroy(go);
 		}
+		targetbooster.Clear();
 	}
 
     public void UseBooster(int num_booster) {

@@ -126,7 +126,7 @@ public class CharacterDragonCloud : MonoBehaviour {
                     }
                 }
             }
-            else if (lifeperc <= 0.33f)
+            else if (lifeperc <= 0.33f && lifeperc >= 0.01f)
             {
                 if (!CurStateDragon("dragon_stomp"))
                 {
