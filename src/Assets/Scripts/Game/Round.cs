@@ -2010,7 +2010,7 @@ public class Round : MonoBehaviour {
         }
 	}
 	
-	void ShuffleChipsInit()
+	void ShuffleChipsInit(int tries = 0)
 	{
 		cellsinit.Clear();
 		List<GameObject> randchips = new List<GameObject>();
@@ -2045,9 +2045,9 @@ public class Round : MonoBehaviour {
 				randchips.RemoveAt(0);				
 			}
 		}
-		if (!MatchesExists() || CombinationsExits()) 
+		if ((!MatchesExists() || CombinationsExits()) && tries < 100) 
 		{
-			ShuffleChipsInit();
+			ShuffleChipsInit(tries + 1);
 		}
 		else 
 		{
