@@ -162,6 +162,33 @@ public class FacebookTests
 		Assert.Empty(Fb().sent_requests);
 	}
 
+	static void GraphFails(bool fails)
+	{
+		FBProfile p = Fb();
+		p.graph_fails = fails;
+		p.Save();
+	}
+
+	[Fact]
+	public void AFailedFriendsOrMailRequestLeavesTheMenuToOpenAgain()
+	{
+		Game.Start(Profile);
+		LogInAndPlay();
+		GraphFails(true);
+		Game.Tap("b_invitefriends");
+		Assert.Equal(1, Open("m_invite"));
+		Game.Tap("b_close");
+		Game.Tap("b_mail");
+		Assert.Equal(1, Open("m_mail"));
+		Game.Tap("b_close");
+		GraphFails(false);
+		Game.Tap("b_invitefriends");
+		Assert.Equal("Cat,Eve", Rows("fb_friend_row"));
+		Game.Tap("b_close");
+		Game.Tap("b_mail");
+		Assert.Equal(4, GameObject.Find("rows_pivot").GetComponentsInChildren<FBMessageRow>().Length);
+	}
+
 	[Fact]
 	public void AsksAndGiftsReachFriendsWithTheirTexts()
 	{

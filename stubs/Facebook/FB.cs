@@ -142,6 +142,11 @@ public sealed class FB
 			error = "Not logged in to Facebook";
 			result = new FBResult(FBProfile.Error(error), error);
 		}
+		else if (Profile().graph_fails)
+		{
+			error = "No network";
+			result = new FBResult(null, error);
+		}
 		else
 		{
 			FBProfile p = Profile();

@@ -10,6 +10,7 @@
 //   "refuse_login": false,                                    // true: the login dialog is refused (FBResult.Error)
 //   "decline": ["user_friends"],                              // permissions the user declines when asked
 //   "cancel_dialogs": false,                                  // true: app request and feed dialogs are cancelled
+//   "graph_fails": false,                                     // true: Graph requests (FB.API) fail as without a network
 //   "friends": [{"id": "100002", "name": "Bob Brown"}],       // friends who play (me/friends)
 //   "invitable_friends": [{"id": "AVinv1", "name": "Cat Cole", "picture": "https://graph.facebook.com/AVinv1/picture"}],
 //   "apprequests": [{"from": {"id": "100002", "name": "Bob Brown"},
@@ -47,7 +48,7 @@ namespace Facebook
 	public class FBProfile
 	{
 		public FBUser player;
-		public bool refuse_login, cancel_dialogs, logged_in;
+		public bool refuse_login, cancel_dialogs, graph_fails, logged_in;
 		public List<string> decline = new List<string>();
 		public string access_token;
 		public Dictionary<string, string> permissions = new Dictionary<string, string>();

@@ -45,7 +45,7 @@ public class FBMenuTopList : MonoBehaviour {
 	void friendsResponse(FBResult result) {
 		Dictionary<string, object> signedRequest = Json.Deserialize(result.Text) as Dictionary<string, object>;   
 		List<object> listFriends = new List<object>() as List<object>;
-		listFriends = (List<object>) signedRequest["data"];
+		if(signedRequest != null && signedRequest.ContainsKey("data")) listFriends = (List<object>) signedRequest["data"];
 
 		string friendsid = string.Empty;
 		if(listFriends.Count > 0) {

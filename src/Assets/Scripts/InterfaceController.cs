@@ -157,7 +157,7 @@ public class InterfaceController : MonoBehaviour
     {           
         var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
         var lstypackages = new List<object>();
-        lstypackages = (List<object>)dic["data"];
+        if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
         if (lstypackages.Count > 0)
             for (int i = 0; i < lstypackages.Count; i++)
             {
@@ -231,7 +231,7 @@ public class InterfaceController : MonoBehaviour
     {
         var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
         var lstypackages = new List<object>();
-        lstypackages = (List<object>)dic["data"];
+        if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
         if (lstypackages.Count > 0)
         {
             int lng = lstypackages.Count;
@@ -283,7 +283,7 @@ public class InterfaceController : MonoBehaviour
             string friends = string.Empty;
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
             var lstypackages = new List<object>();
-            lstypackages = (List<object>)dic["data"];
+            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
             if (lstypackages.Count > 0)
             {
                 int lng = lstypackages.Count;
@@ -421,7 +421,7 @@ public class InterfaceController : MonoBehaviour
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
             var lstypackages = new List<object>();
-            lstypackages = (List<object>)dic["data"];
+            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
             if (lstypackages.Count > 0)
             {
                 int lng = lstypackages.Count;
@@ -462,7 +462,7 @@ public class InterfaceController : MonoBehaviour
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
             var lstypackages = new List<object>();
-            lstypackages = (List<object>)dic["data"];
+            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
             if (lstypackages.Count > 0)
             {
                 int lng = lstypackages.Count;
@@ -543,7 +543,7 @@ public class InterfaceController : MonoBehaviour
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
             var lstypackages = new List<object>();
-            lstypackages = (List<object>)dic["data"];
+            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
 
             if (lstypackages.Count > 0)
             {
@@ -586,7 +586,7 @@ public class InterfaceController : MonoBehaviour
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
             var lstypackages = new List<object>();
-            lstypackages = (List<object>)dic["data"];
+            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
             Base.hudMap("top_right").SetCountMail(lstypackages.Count);
         }
     }
@@ -730,7 +730,7 @@ public class InterfaceController : MonoBehaviour
     {        
         var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
         var lstypackages = new List<object>();
-        lstypackages = (List<object>)dic["data"];
+        if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
         string friends = string.Empty;
         if (lstypackages.Count > 0)
         {
@@ -810,7 +810,7 @@ public class InterfaceController : MonoBehaviour
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
             var lstypackages = new List<object>();
-            lstypackages = (List<object>)dic["data"];
+            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
             if (lstypackages.Count > 0)
             {
                 int lng = lstypackages.Count;
