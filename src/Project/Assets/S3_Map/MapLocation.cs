@@ -55,7 +55,7 @@ public class MapLocation : MonoBehaviour {
 			key1 = sdata.location_key1;
 			key2 = sdata.location_key2;
 			key3 = sdata.location_key3;
-			if (Base.scores[location.startRound - 2] > 0 && dateOpenLocation.Contains("2099") 
+			if (location.startRound > 1 && Base.scores[location.startRound - 2] > 0 && dateOpenLocation.Contains("2099") 
 				&& ! Base.PhasesStack.Contains(Phases.OpenNewLocation)) {
 				Base.dataController().SetLocation(location.number, "false", System.DateTime.Now.ToString(), "0", "0", "0", (servresp) => {});
 			}
