@@ -383,6 +383,19 @@ public class EconomyTests
 	}
 
 	[Fact]
+	public void AnHourOfSearchEndedWithTheMapShownGivesTheKeyInTheLocationMenu()
+	{
+		StartEasy();
+		Passed(3);
+		Searching(30);
+		Game.Tap("b_play");
+		Searching(61);
+		Game.Tap("location2");
+		Assert.Equal("-1", Key("key1"));
+		Assert.Equal("8", Text("m_location(Clone)", "price"));
+	}
+
+	[Fact]
 	public void ThreeHoursOfSearchOpenTheLocationOnTheMap()
 	{
 		StartEasy();

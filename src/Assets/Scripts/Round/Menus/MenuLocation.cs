@@ -194,7 +194,7 @@ public class MenuLocation : MonoBehaviour {
 					}
 
 
-					if (H == "00" && M == "00" && S == "00") {
+					if (hoursTime * 3600 + minutesTime * 60 + secondsTime <= 0) {
 						
 						if (key1 == "0") {
 							key1 = "-1";
