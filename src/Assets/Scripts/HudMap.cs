@@ -52,10 +52,10 @@ public class HudMap : MonoBehaviour {
 	void SetPosition(){
 		
 		if(Base.ScreenOrient()==GameOrient.Landscape ){
-			this.gameObject.transform.localScale = new Vector3(0.6f,0.6f,this.gameObject.transform.position.z);
+			this.gameObject.transform.localScale = new Vector3(0.6f,0.6f,this.gameObject.transform.localScale.z);
 		}
 		if(Base.ScreenOrient()==GameOrient.Portrait ){
-			this.gameObject.transform.localScale = new Vector3(1f,1f,this.gameObject.transform.position.z);
+			this.gameObject.transform.localScale = new Vector3(1f,1f,this.gameObject.transform.localScale.z);
 		}
 		
 		transform.position = Base.objPositionCam(this.gameObject,posX,posY);		

@@ -68,7 +68,6 @@ public class MenuSettings : MonoBehaviour {
 		}
 		
 		if (BaseController.touchEventBeganByObject(gameObject, "fb_b_disconnect")) {
-			Base.GamePhase = prevPhase;	
 			Base.sendMessageToObject("InterfaceController", "CallFBLogout");
 			DisconnectOff();
 			
