@@ -492,9 +492,12 @@ public static class Base
 	public static void DeserializeFromXmlFile<T>(string namefile, out T item)
 	{
 		System.IO.FileStream fs = new System.IO.FileStream(Application.persistentDataPath + "/" + namefile + ".xml", System.IO.FileMode.Open);
-		var serializer = new XmlSerializer(typeof(T));
-		item = (T)serializer.Deserialize(fs);
-		fs.Close();
+		try {
+			var serializer = new XmlSerializer(typeof(T));
+			item = (T)serializer.Deserialize(fs);
+		} finally {
+			fs.Close();
+		}
 	}
 	
 	// Random Except - получить случайное число, кроме, некоторых 

@@ -30,6 +30,8 @@ public class FailedMenu : MonoBehaviour
 			using (AndroidJavaObject pluginClass = new AndroidJavaObject("com.unity.wrapper.LeadBoltUnity", activity)) {
 				pluginClass.Call("loadAd", "YOUR_LEADBOLT_AD_ID");
 			}
+			activity.Dispose();
+			playerClass.Dispose();
 			
 		}
 	}

@@ -213,7 +213,7 @@ public class InterfaceController : MonoBehaviour
         form.AddField("paramstr", par);
         WWW connect = new WWW("https://api-host.example/serv/api/gserv", form);
         yield return connect;
-        if(connect.isDone)
+        if(connect.error == null)
             Base.isDataAboutMeSet = true;
     }
     void CacheInviteFriends()
