@@ -126,6 +126,7 @@ public class FBFriendRow : MonoBehaviour
 		}
 		WWW www = new WWW(url);
 		yield return www;
+		if (www.error != null) yield break;
 		Texture2D profilePic = www.texture;
 		portrait.renderer.material.mainTexture = profilePic;
 		if (Base.friendPhoto[numRow] == string.Empty)

@@ -28,6 +28,7 @@ public class FBFriendTopLevelPortrait : MonoBehaviour {
 		url += "?access_token=" + FB.AccessToken;
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null) yield break;
         Texture2D profilePic = www.texture;
         portrait.renderer.material.mainTexture = profilePic;
 		Base.AddUserPhoto(iduser, profilePic);

@@ -71,6 +71,7 @@ public class FBFriendTopRow : MonoBehaviour {
 		url += "?access_token=" + FB.AccessToken;
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null) yield break;
         Texture2D profilePic = www.texture;
         portrait.gameObject.renderer.material.mainTexture = profilePic;
 		Base.AddUserPhoto(iduser, profilePic);

@@ -79,6 +79,7 @@ public class FBFriendTopRowInvite : MonoBehaviour {
 		string url = Base.InviteFriendPhoto[numRow];
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null) yield break;
         Texture2D profilePic = www.texture;
         portrait.gameObject.renderer.material.mainTexture = profilePic;
 		Base.AddUserPhoto(iduser, profilePic);

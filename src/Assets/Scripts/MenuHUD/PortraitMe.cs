@@ -35,6 +35,7 @@ public class PortraitMe : MonoBehaviour {
         url += "?access_token=" + FB.AccessToken;
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null) yield break;
         Texture2D profilePic = ( www ).texture;
         portraitFB.renderer.material.mainTexture = profilePic;
 		Base.AddUserPhoto(iduser, profilePic);

@@ -303,6 +303,7 @@ public class MenuLocation : MonoBehaviour {
         url += "?access_token=" + FB.AccessToken;
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null) yield break;
         Texture2D profilePic = ( www ).texture;
         Base.getChildObjectByName(gkey, "portrait").GetComponent<MeshRenderer>().renderer.material.mainTexture = profilePic;
 		Base.AddUserPhoto(iduser, profilePic);
