@@ -412,11 +412,7 @@ public class EconomyTests
 	[Fact]
 	public void AFirstLocationOpenedByKeysLeavesTheOthersSetUp()
 	{
-		JsonNode d = JsonNode.Parse(File.ReadAllText(Player.Scenes.DefaultLevels));
-		d["map"]["locations"][0]["keys"] = true;
-		string path = Path.Combine(Path.GetTempPath(), "jfm-tests", "first-location-keys.json");
-		File.WriteAllText(path, d.ToJsonString());
-		Game.Start(levels: path);
+		Game.Start(levels: Game.Levels("first-location-keys", d => d["map"]["locations"][0]["keys"] = true));
 		Game.Tap("b_play");
 		Assert.Empty(Host.Errors);
 		Assert.Equal(Vector3.zero, Child("location2", "key_place1").transform.localScale);

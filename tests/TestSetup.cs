@@ -59,25 +59,34 @@ static class Game
 		Player.Program.Settle();
 	}
 
+	// the project's levels as 'change' leaves them, written under that name; the file's path
+	public static string Levels(string name, Action<JsonNode> change)
+	{
+		string path = Path.Combine(Path.GetTempPath(), "jfm-tests", name + ".json");
+		JsonNode d = JsonNode.Parse(File.ReadAllText(Player.Scenes.DefaultLevels));
+		change(d);
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		File.WriteAllText(path, d.ToJsonString());
+		return path;
+	}
+
 	// the project's levels made short, written once per name: every level 'moves' long, three fruits (apple, orange,
 	// banana), a task of 3 apples, no walls, crystals or throws; 'level1Row3' the third row from the top of level 1
 	public static string ShortLevels(string name, int moves, string level1Row3 = ". . . . . . .")
 	{
-		string path = Path.Combine(Path.GetTempPath(), "jfm-tests", name + "-" + moves + ".json");
-		JsonNode d = JsonNode.Parse(File.ReadAllText(Player.Scenes.DefaultLevels));
-		foreach (JsonNode l in d["levels"].AsArray())
+		return Levels(name + "-" + moves, d =>
 		{
-			JsonObject o = l.AsObject();
-			foreach (string k in new[] { "walls", "crystals", "bossThrowsSet", "bossThrowsRand" }) o.Remove(k);
-			o["type"] = "Simple"; o["moves"] = moves;
-			o["chips"] = new JsonArray("apple", "orange", "banana");
-			o["tasks"] = JsonNode.Parse(@"[{""task"": ""apple"", ""count"": 3}]");
-			string plain = ". . . . . . .";
-			o["rows"] = new JsonArray("in in in in in in in", plain, (int)o["level"] == 1 ? level1Row3 : plain, plain, plain, plain, plain);
-		}
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, d.ToJsonString());
-		return path;
+			foreach (JsonNode l in d["levels"].AsArray())
+			{
+				JsonObject o = l.AsObject();
+				foreach (string k in new[] { "walls", "crystals", "bossThrowsSet", "bossThrowsRand" }) o.Remove(k);
+				o["type"] = "Simple"; o["moves"] = moves;
+				o["chips"] = new JsonArray("apple", "orange", "banana");
+				o["tasks"] = JsonNode.Parse(@"[{""task"": ""apple"", ""count"": 3}]");
+				string plain = ". . . . . . .";
+				o["rows"] = new JsonArray("in in in in in in in", plain, (int)o["level"] == 1 ? level1Row3 : plain, plain, plain, plain, plain);
+			}
+		});
 	}
 
 	// the cells of three neighbouring plain chips of that fruit (1 apple, 2 orange, 3 banana) with no ice on them,
