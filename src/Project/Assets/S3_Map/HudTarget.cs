@@ -15,11 +15,11 @@ public class HudTarget : MonoBehaviour {
 	
 	
 	void OnEnable () {
-		InterfaceController.OnRotateSecond += setPositionw;
+		InterfaceController.OnRotateSecond += setPosition;
 	}
 	
 	void OnDisable () {
-		InterfaceController.OnRotateSecond -= setPositionw;
+		InterfaceController.OnRotateSecond -= setPosition;
 	}
 	
 	void Start () {
@@ -28,14 +28,14 @@ public class HudTarget : MonoBehaviour {
 		hudtargetlandscape = Base.getChildObjectByName(this.gameObject, "hud_target_landscape");
 		hudtargetportrait = Base.getChildObjectByName(this.gameObject, "hud_target_portrait");
 		
-		setPositionw();
+		setPosition();
 	}
 	
 	void Update () {
 		
 	}
 	
-	void setPositionw () {
+	void setPosition () {
 		
 		hudtargetlandscape = Base.getChildObjectByName(this.gameObject, "hud_target_landscape");
 		hudtargetportrait = Base.getChildObjectByName(this.gameObject, "hud_target_portrait");
@@ -68,10 +68,10 @@ public class HudTarget : MonoBehaviour {
 		for (int i = 0; i < taskscount; i++) {
 			GameObject gameobjpos = Base.getChildObjectByName(taskspivot, "task" + taskscount.ToString() + "_" + i.ToString ());
 			Vector3 posupdate = gameobjpos.transform.position;
-			GameObject returnask = Instantiate(currentRound.tasks[i].task, posupdate, Quaternion.identity) as GameObject;
-			returnask.transform.localScale = gameobjpos.transform.lossyScale;
-			returnask.transform.parent = this.gameObject.transform;
-			tasks[i] = returnask;
+			GameObject task = Instantiate(currentRound.tasks[i].task, posupdate, Quaternion.identity) as GameObject;
+			task.transform.localScale = gameobjpos.transform.lossyScale;
+			task.transform.parent = this.gameObject.transform;
+			tasks[i] = task;
 		}
 		UpdateTasks ();
 	}
@@ -117,12 +117,12 @@ public class HudTarget : MonoBehaviour {
 			tasks[0].GetComponent<ChipTask>().AddCount(score);
 		}
 		GameObject hudmoves = Base.hudMovesObj();
-		GameObject target = Base.getChildObjectByName(hudmoves, "ScoresPivot");
-		GameObject textscores = Base.getChildObjectByName(target, "scorestext");
+		GameObject scorespivot = Base.getChildObjectByName(hudmoves, "ScoresPivot");
+		GameObject textscores = Base.getChildObjectByName(scorespivot, "scorestext");
 		
-		string t = textscores.GetComponent<TextMesh>().text;
-		int tt = int.Parse(t) + score;
-		textscores.GetComponent<TextMesh>().text = tt.ToString();
+		string text = textscores.GetComponent<TextMesh>().text;
+		int newscore = int.Parse(text) + score;
+		textscores.GetComponent<TextMesh>().text = newscore.ToString();
 		
 		GameObject star1 = Base.getChildObjectByName(hudmoves, "star1");
 		GameObject star2 = Base.getChildObjectByName(hudmoves, "star2");
@@ -165,13 +165,12 @@ public class HudTarget : MonoBehaviour {
 	
 	public int GetScore () {
 		GameObject hudmoves = Base.hudMovesObj();
-		GameObject target = Base.getChildObjectByName(hudmoves, "ScoresPivot");
-		GameObject textscores = Base.getChildObjectByName(target, "scorestext");
+		GameObject scorespivot = Base.getChildObjectByName(hudmoves, "ScoresPivot");
+		GameObject textscores = Base.getChildObjectByName(scorespivot, "scorestext");
 		
-		string t = textscores.GetComponent<TextMesh>().text;
-		int tt = int.Parse(t);
+		string text = textscores.GetComponent<TextMesh>().text;
 		
-		return tt;
+		return int.Parse(text);
 	}
 	
 	public int GetTaskCountAll (int numtask) {
