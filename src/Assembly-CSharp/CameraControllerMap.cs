@@ -90,14 +90,14 @@ public class CameraControllerMap : MonoBehaviour {
 	}
 	
 	
-	public void SetCameraPosition(GameObject numround) {
+	public void SetCameraPosition(GameObject mapround) {
 		// Рассчитать возможный диапазон перемещений для карты
 		clampBeginX = GameObject.Find("map_begin").transform.position.x + Base.cameraWidth()/2;
 		clampEndX = GameObject.Find("map_end").transform.position.x - Base.cameraWidth()/2; 
 		clampBeginY = GameObject.Find("map_begin").transform.position.y + Base.cameraHight()/2;
 		clampEndY = GameObject.Find("map_end").transform.position.y - Base.cameraHight()/2;
 		
-		Vector3 position = numround.transform.position;
+		Vector3 position = mapround.transform.position;
 		if (direct.ToString() == "Vertical") {
 			transform.position = new Vector3(0, Mathf.Clamp (position.y, clampBeginY, clampEndY), -10);
 		}

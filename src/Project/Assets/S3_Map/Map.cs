@@ -25,9 +25,9 @@ public class Map : MonoBehaviour {
 	}
 	
 	public GameObject GetMapRound (int num) {
-		GameObject objmap = Base.getChildObjectByName(this.gameObject, "Rounds");
-		if (objmap != null) {
-			foreach (Transform child in objmap.transform) {
+		GameObject roundsobj = Base.getChildObjectByName(this.gameObject, "Rounds");
+		if (roundsobj != null) {
+			foreach (Transform child in roundsobj.transform) {
 				if (child.GetComponent<MapRound>().numRound == num) {
 					return child.gameObject;
 				}
@@ -58,10 +58,10 @@ public class Map : MonoBehaviour {
 			Base.scores.Add(item);
 		}
 		
-		int round1 = GetMaxRound ();
+		int maxround = GetMaxRound ();
 		
 		if (Base.curRound == 0) {
-			Base.curRound = round1;
+			Base.curRound = maxround;
 		}
 		
 		
@@ -77,7 +77,7 @@ public class Map : MonoBehaviour {
 		
 		SetCameraPositionRound ();
 		
-		CreatePortraitMe(round1);
+		CreatePortraitMe(maxround);
 		
 		// Открыть локации и сундуки текущего раунда
 		Base.gameController().CheckStateLocations();
