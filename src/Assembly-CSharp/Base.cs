@@ -479,11 +479,11 @@ public static class Base
 
 	// Serializes an object.
 	// Сериализации
-	public static void SerializeToXmlFile<T>(string namefile, T typ)
+	public static void SerializeToXmlFile<T>(string namefile, T item)
 	{
 		System.IO.FileStream fs = new System.IO.FileStream(Application.persistentDataPath + "/" + namefile + ".xml", System.IO.FileMode.Create);
 		var serializer = new XmlSerializer(typeof(T));
-		serializer.Serialize(fs, typ);
+		serializer.Serialize(fs, item);
 		fs.Close();
 	}
 	

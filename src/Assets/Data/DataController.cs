@@ -748,8 +748,7 @@ public class DataController : MonoBehaviour
 		root.RemoveAll ();
 		XmlElement newcount; 
 		newcount = doc1.CreateElement ("count");
-		int a = cnt + count;
-		newcount.InnerText = a.ToString ();
+		newcount.InnerText = (cnt + count).ToString ();
 		root.AppendChild (newcount);
 
 		XmlElement date;
@@ -860,8 +859,8 @@ public class DataController : MonoBehaviour
 		XmlElement root;
 		root = doc.CreateElement ("adv"); // Создадим корневой элемент документа
 		doc.AppendChild (root);
-		XmlElement count;
-		count = doc.CreateElement ("param");
+		XmlElement newparam;
+		newparam = doc.CreateElement ("param");
 		string param = "50,2,4,50,50";
 		if (num_place == 1) {
 			param = "100,4,100";
@@ -872,8 +871,8 @@ public class DataController : MonoBehaviour
 		if (num_place == 3) {
 			param = "100,4,100";
 		}
-		count.InnerText = param;
-		root.AppendChild (count);
+		newparam.InnerText = param;
+		root.AppendChild (newparam);
 
 		XmlElement date;
 		date = doc.CreateElement ("date");
@@ -1195,11 +1194,11 @@ public class DataController : MonoBehaviour
 		XmlElement root;
 		root = doc.CreateElement ("engagement"); // Создадим корневой элемент документа
 		doc.AppendChild (root);
-		XmlElement count;
-		count = doc.CreateElement ("param");
+		XmlElement newparam;
+		newparam = doc.CreateElement ("param");
 		string param = string.Empty;
-		count.InnerText = param;
-		root.AppendChild (count);
+		newparam.InnerText = param;
+		root.AppendChild (newparam);
 
 		XmlElement date;
 		date = doc.CreateElement ("date");
@@ -1279,10 +1278,10 @@ public class DataController : MonoBehaviour
 			CreateAddParamsXml ();
 		}
 
-		AdditionalParameters obj = new AdditionalParameters ();
-		Base.DeserializeFromXmlFile<AdditionalParameters> ("AddParams", out obj);
+		AdditionalParameters addparams = new AdditionalParameters ();
+		Base.DeserializeFromXmlFile<AdditionalParameters> ("AddParams", out addparams);
 
-		foreach (AddParam addparam in obj.paramlist) {
+		foreach (AddParam addparam in addparams.paramlist) {
 			if (addparam.name == name) {
 				return addparam.value;
 			}
@@ -1313,13 +1312,13 @@ public class DataController : MonoBehaviour
 			CreateLocationsXml ();
 		}
 
-		Locations obj = new Locations ();
-		Base.DeserializeFromXmlFile<Locations> ("Locations", out obj);
+		Locations locations = new Locations ();
+		Base.DeserializeFromXmlFile<Locations> ("Locations", out locations);
 
 		bool ischanged = false;
 
 		if (num > 0) {
-			foreach (LocationData loc in obj.locationsData) {
+			foreach (LocationData loc in locations.locationsData) {
 				if (loc.num == num) {
 					ischanged = true;
 					loc.active = active;
@@ -1330,8 +1329,8 @@ public class DataController : MonoBehaviour
 				}
 			}
 		} else {
-			if (obj.locationsData.Count > 0) {
-				LocationData loc = obj.locationsData [obj.locationsData.Count - 1];
+			if (locations.locationsData.Count > 0) {
+				LocationData loc = locations.locationsData [locations.locationsData.Count - 1];
 
 				ischanged = true;
 				loc.active = active;
@@ -1343,14 +1342,14 @@ public class DataController : MonoBehaviour
 		}
 
 		if (!ischanged && num > 0) {
-			obj.locationsData.Add (new LocationData (num, active, date, key1, key2, key3));
+			locations.locationsData.Add (new LocationData (num, active, date, key1, key2, key3));
 		}
 
 
 
 
 
-		Base.SerializeToXmlFile<Locations> ("Locations", obj);
+		Base.SerializeToXmlFile<Locations> ("Locations", locations);
 
 		DataResult sdata = new DataResult ();
 
@@ -1383,15 +1382,15 @@ public class DataController : MonoBehaviour
 			CreateLocationsXml ();
 		}
 
-		Locations obj = new Locations ();
+		Locations locations = new Locations ();
 		string active = "false";
 		string date = "1/1/2099 1:00:00 PM";
 		string key1 = "0";
 		string key2 = "0";
 		string key3 = "0";
-		Base.DeserializeFromXmlFile<Locations> ("Locations", out obj);
+		Base.DeserializeFromXmlFile<Locations> ("Locations", out locations);
 		if (num > 0) {
-			foreach (LocationData loc in obj.locationsData) {
+			foreach (LocationData loc in locations.locationsData) {
 				if (loc.num == num) {
 					active = loc.active;
 					date = loc.dateopen.ToString ();
@@ -1401,8 +1400,8 @@ public class DataController : MonoBehaviour
 				}
 			}
 		} else {
-			if (obj.locationsData.Count > 0) {
-				LocationData loc = obj.locationsData [obj.locationsData.Count - 1];
+			if (locations.locationsData.Count > 0) {
+				LocationData loc = locations.locationsData [locations.locationsData.Count - 1];
 				active = loc.active;
 				date = loc.dateopen.ToString ();
 				key1 = loc.key1;
