@@ -43,9 +43,9 @@ public class FBMenuTopList : MonoBehaviour {
 	}
 	
 	void friendsResponse(FBResult result) {
-		Dictionary<string, object> signedRequest = Json.Deserialize(result.Text) as Dictionary<string, object>;   
-		List<object> listFriends = new List<object>() as List<object>;
-		if(signedRequest != null && signedRequest.ContainsKey("data")) listFriends = (List<object>) signedRequest["data"];
+		Dictionary<string, object> response = Json.Deserialize(result.Text) as Dictionary<string, object>;   
+		List<object> listFriends = new List<object>();
+		if(response != null && response.ContainsKey("data")) listFriends = (List<object>) response["data"];
 
 		string friendsid = string.Empty;
 		if(listFriends.Count > 0) {

@@ -38,8 +38,8 @@ public class MenuBooster : MonoBehaviour {
 		if(Application.loadedLevelName == "Round") {
 			hudboosters = GameObject.Find("Hud_boosters").GetComponent<HudBosters>();
 		}
-		string form = Base.getChildObjectByName(Base.getChildObjectByName(gameObject, "b_buy"), "price").GetComponent<TextMesh>().text;
-		price = int.Parse(form);
+		string pricetext = Base.getChildObjectByName(Base.getChildObjectByName(gameObject, "b_buy"), "price").GetComponent<TextMesh>().text;
+		price = int.Parse(pricetext);
 		InitBooster();
 		if(hoursRenew == 0) {
 			textRecharge.text = string.Empty;

@@ -25,8 +25,8 @@ public class MenuBoosterLev : MonoBehaviour {
 		datacontroller = Base.dataController();	
 		prevPhase = Base.GamePhase;
 		Base.GamePhase = Phases.BoosterMenu;
-		string form = Base.getChildObjectByName(Base.getChildObjectByName(gameObject, "b_buy"), "price").GetComponent<TextMesh>().text;
-		price = int.Parse(form);
+		string pricetext = Base.getChildObjectByName(Base.getChildObjectByName(gameObject, "b_buy"), "price").GetComponent<TextMesh>().text;
+		price = int.Parse(pricetext);
 	}
     
     void Update () { 
