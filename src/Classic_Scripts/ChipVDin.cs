@@ -15,17 +15,17 @@ public class ChipVDin : ChipSimple {
 				if (currentRound==null){
 					currentRound = Base.currentRound();	
 				}
-				int cell1 = currentRound.CellXY(gameObject.transform.position);				
-				GameObject ch1 = currentRound.cells[cell1].curObjLayers[2];
-				if (ch1!=null){					
-					ch1.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
+				int cell = currentRound.CellXY(gameObject.transform.position);				
+				GameObject ice = currentRound.cells[cell].curObjLayers[2];
+				if (ice!=null){					
+					ice.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
 				}
 				AddDelay();								
-				currentRound.cells[cell1].curObjLayers[1] = null;
+				currentRound.cells[cell].curObjLayers[1] = null;
 				
-				GameObject ch2 = currentRound.cells[cell1].curObjLayers[0];
-				if (ch2!=null){					
-					ch2.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
+				GameObject bonus = currentRound.cells[cell].curObjLayers[0];
+				if (bonus!=null){					
+					bonus.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
 				}				
 				
 				active_splash = true;
@@ -41,17 +41,17 @@ public class ChipVDin : ChipSimple {
 	
 	public override void SilentDeleteChip(GameObject obj){
 		if (obj!=this.gameObject || obj==null){
-			int cell1 = currentRound.CellXY(gameObject.transform.position);
-			GameObject ch1 = currentRound.cells[cell1].curObjLayers[2];
-			if (ch1!=null){
-				ch1.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
+			int cell = currentRound.CellXY(gameObject.transform.position);
+			GameObject ice = currentRound.cells[cell].curObjLayers[2];
+			if (ice!=null){
+				ice.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
 			}
 			AddDelay();					
-			currentRound.cells[cell1].curObjLayers[1] = null;
+			currentRound.cells[cell].curObjLayers[1] = null;
 			
-			GameObject ch2 = currentRound.cells[cell1].curObjLayers[0];
-			if (ch2!=null){					
-				ch2.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
+			GameObject bonus = currentRound.cells[cell].curObjLayers[0];
+			if (bonus!=null){					
+				bonus.GetComponent<ChipBehaviour>().DeleteChip(this.gameObject);
 			}							
 				
 			GetComponent<Animation>().Play("delete_scale");

@@ -22,19 +22,19 @@ public class ChipWood : ChipBehaviour {
 		AddDelay();	
 		
 		int num_task = currentRound.ChipInTasks(TypeChip.ChipWood,0);
-		int cc = 0;
+		int score = 0;
 		if (num_task>=0){
-			cc = 100;
+			score = 100;
 			hudtarget.tasks[num_task].GetComponent<ChipTask>().AddCount(1);
 		}
 		else{
-			cc = 50;
+			score = 50;
 		}
-		hudtarget.AddScore(1*cc);
+		hudtarget.AddScore(score);
 				
-		int cell1 = currentRound.CellXY(gameObject.transform.position);		
+		int cell = currentRound.CellXY(gameObject.transform.position);		
 		
-		Vector3 poschip = new Vector3(currentRound.CellX(cell1),currentRound.CellY(cell1),Base.zLayer(1)+0.05f);
+		Vector3 poschip = new Vector3(currentRound.CellX(cell),currentRound.CellY(cell),Base.zLayer(1)+0.05f);
 		
 		SpriteRenderer sr = Base.getChildObjectByName(gameObject,"sprite").GetComponent<SpriteRenderer>();		
 		sr.renderer.enabled = false;
@@ -43,7 +43,7 @@ public class ChipWood : ChipBehaviour {
 			Instantiate(chipexit,poschip,Quaternion.identity);
 		}
 		
-		currentRound.cells[cell1].curObjLayers[0] = null;
+		currentRound.cells[cell].curObjLayers[0] = null;
 		Base.hudTarget().AddScore(1000);
 		Invoke("DestroyChip",0.2f);
 				

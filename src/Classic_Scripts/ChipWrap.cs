@@ -24,14 +24,14 @@ public class ChipWrap : ChipSimple {
 		
 		cellcurwrap = currentRound.CellXY(gameObject.transform.position);			
 		
-		foreach (int cell1 in chipswrap) {					
+		foreach (int cell in chipswrap) {					
 									
-			GameObject ch1 = currentRound.cells[cell1].curObjLayers[2];
-			if (ch1!=null){
-				ch1.GetComponent<ChipBehaviour>().DeleteChip(gameObject);
+			GameObject ice = currentRound.cells[cell].curObjLayers[2];
+			if (ice!=null){
+				ice.GetComponent<ChipBehaviour>().DeleteChip(gameObject);
 			}
 			
-			currentRound.cells[cell1].curObjLayers[1].GetComponent<ChipWrap>().SetMoveParamsToCell(cellcurwrap);			
+			currentRound.cells[cell].curObjLayers[1].GetComponent<ChipWrap>().SetMoveParamsToCell(cellcurwrap);			
 		
 		}
 		
@@ -68,14 +68,14 @@ public class ChipWrap : ChipSimple {
 		
 		if (wrapDelay && ChipsWrapFinishMove()){
 			
-			foreach (int cell1 in chipswrap) {					
-				currentRound.cells[cell1].curObjLayers[1].GetComponent<ChipWrap>().DestroyChip();
-				currentRound.cells[cell1].curObjLayers[1] = null;
-				GameObject obj = currentRound.cells[cell1].curObjLayers[0];
-				if (obj != null) {
-					Combination combo1 = obj.GetComponent<ChipBehaviour>().combo;
-					if (combo1 != combo || combo1 == null || combo == null) {
-						obj.GetComponent<ChipBehaviour>().ActivateBonusChip(gameObject);												
+			foreach (int cell in chipswrap) {					
+				currentRound.cells[cell].curObjLayers[1].GetComponent<ChipWrap>().DestroyChip();
+				currentRound.cells[cell].curObjLayers[1] = null;
+				GameObject bonus = currentRound.cells[cell].curObjLayers[0];
+				if (bonus != null) {
+					Combination bonusCombo = bonus.GetComponent<ChipBehaviour>().combo;
+					if (bonusCombo != combo || bonusCombo == null || combo == null) {
+						bonus.GetComponent<ChipBehaviour>().ActivateBonusChip(gameObject);												
 					}
 				}	
 			}
@@ -88,17 +88,17 @@ public class ChipWrap : ChipSimple {
 			currentRound.cells[cellcurwrap].curObjLayers[1] = Instantiate(chipnext, gameObject.transform.position, Quaternion.identity) as GameObject;				
 			currentRound.cells[cellcurwrap].curObjLayers[1].transform.parent = gameObject.transform.parent;
 			
-			GameObject obj1 = currentRound.cells[cellcurwrap].curObjLayers[0];
-			if (obj1 != null) {
-				Combination combo1 = obj1.GetComponent<ChipBehaviour>().combo;
-				if (combo1 != combo || combo1 == null || combo == null) {
-					obj1.GetComponent<ChipBehaviour>().ActivateBonusChip(gameObject);
+			GameObject wrapBonus = currentRound.cells[cellcurwrap].curObjLayers[0];
+			if (wrapBonus != null) {
+				Combination bonusCombo = wrapBonus.GetComponent<ChipBehaviour>().combo;
+				if (bonusCombo != combo || bonusCombo == null || combo == null) {
+					wrapBonus.GetComponent<ChipBehaviour>().ActivateBonusChip(gameObject);
 				}
 			}
 			
-			GameObject ch1 = currentRound.cells[cellcurwrap].curObjLayers[2];
-			if (ch1!=null){				
-				ch1.GetComponent<ChipBehaviour>().DeleteChip(gameObject);						
+			GameObject ice = currentRound.cells[cellcurwrap].curObjLayers[2];
+			if (ice!=null){				
+				ice.GetComponent<ChipBehaviour>().DeleteChip(gameObject);						
 			}				
 			
 			DestroyChip();
@@ -107,8 +107,8 @@ public class ChipWrap : ChipSimple {
 	}
 	
 	bool ChipsWrapFinishMove(){		
-		foreach (int cell1 in chipswrap) {								
-			if (currentRound.cells[cell1].curObjLayers[1].transform.position != gameObject.transform.position){
+		foreach (int cell in chipswrap) {								
+			if (currentRound.cells[cell].curObjLayers[1].transform.position != gameObject.transform.position){
 				return false;
 			}			
 		}
@@ -117,30 +117,30 @@ public class ChipWrap : ChipSimple {
 	
 	public void ChipNext(){							
 		
-		int cell1 = currentRound.CellXY(gameObject.transform.position);
-		if (cell1>0){
+		int cell = currentRound.CellXY(gameObject.transform.position);
+		if (cell>0){
 		
-		GameObject ch1 = currentRound.cells[cell1].curObjLayers[2];
-		if (ch1!=null){
-			ch1.GetComponent<ChipBehaviour>().DeleteChip(gameObject);						
+		GameObject ice = currentRound.cells[cell].curObjLayers[2];
+		if (ice!=null){
+			ice.GetComponent<ChipBehaviour>().DeleteChip(gameObject);						
 		}					
 		else{				
 			
 			AddDelay();
 			
 			if (particle!=null){
-				Vector3 poschip = new Vector3(currentRound.CellX(cell1),currentRound.CellY(cell1),Base.zLayer(3)-0.05f);
+				Vector3 poschip = new Vector3(currentRound.CellX(cell),currentRound.CellY(cell),Base.zLayer(3)-0.05f);
 				Instantiate(particle,poschip,Quaternion.identity);			
 			}
 			
-			currentRound.cells[cell1].curObjLayers[1] = Instantiate(chipnext, gameObject.transform.position, Quaternion.identity) as GameObject;				
-			currentRound.cells[cell1].curObjLayers[1].transform.parent = gameObject.transform.parent;
+			currentRound.cells[cell].curObjLayers[1] = Instantiate(chipnext, gameObject.transform.position, Quaternion.identity) as GameObject;				
+			currentRound.cells[cell].curObjLayers[1].transform.parent = gameObject.transform.parent;
 			
-			GameObject obj1 = currentRound.cells[cell1].curObjLayers[0];
-			if (obj1 != null) {
-				Combination combo1 = obj1.GetComponent<ChipBehaviour>().combo;
-				if (combo1 != combo || combo1 == null || combo == null) {
-					obj1.GetComponent<ChipBehaviour>().ActivateBonusChip(gameObject);
+			GameObject bonus = currentRound.cells[cell].curObjLayers[0];
+			if (bonus != null) {
+				Combination bonusCombo = bonus.GetComponent<ChipBehaviour>().combo;
+				if (bonusCombo != combo || bonusCombo == null || combo == null) {
+					bonus.GetComponent<ChipBehaviour>().ActivateBonusChip(gameObject);
 				}
 			}
 			
@@ -151,22 +151,22 @@ public class ChipWrap : ChipSimple {
 	}
 	
 	public override void ActivateBooster(int num_booster) {
-		int cell1 = currentRound.CellXY(gameObject.transform.position);
-		GameObject ch1 = currentRound.cells[cell1].curObjLayers[2];
+		int cell = currentRound.CellXY(gameObject.transform.position);
+		GameObject ice = currentRound.cells[cell].curObjLayers[2];
 		if (num_booster == 1) {
 			ChipNext();
 		}
 		
 		if (num_booster == 3) {
-			GameObject obj1 = currentRound.cells[cell1].curObjLayers[0];
-			if (obj1 != null) {
-				Combination combo1 = obj1.GetComponent<ChipBehaviour>().combo;
-				if (combo1 != combo || combo1 == null || combo == null) {
-					obj1.GetComponent<ChipBehaviour>().ActivateBonusChip(gameObject);
+			GameObject bonus = currentRound.cells[cell].curObjLayers[0];
+			if (bonus != null) {
+				Combination bonusCombo = bonus.GetComponent<ChipBehaviour>().combo;
+				if (bonusCombo != combo || bonusCombo == null || combo == null) {
+					bonus.GetComponent<ChipBehaviour>().ActivateBonusChip(gameObject);
 				}
 			}
-			if (ch1!=null){				
-				ch1.GetComponent<ChipBehaviour>().DeleteChip(gameObject);						
+			if (ice!=null){				
+				ice.GetComponent<ChipBehaviour>().DeleteChip(gameObject);						
 			}				
 		}
 	}
