@@ -36,12 +36,12 @@ public class AdsController : MonoBehaviour {
 		}	
 		if (Application.loadedLevelName == "Menu"){			
 					
-			int advrand = 0;
+			int advFromLevel = 0;
 			try{
-				advrand = int.Parse(datacontroller.GetAddParam("adv_from_level"));
+				advFromLevel = int.Parse(datacontroller.GetAddParam("adv_from_level"));
 			}	
 			catch{}			
-			if ((Base.activateAdsPlace>0)&&(Base.curRound>advrand)){				
+			if ((Base.activateAdsPlace>0)&&(Base.curRound>advFromLevel)){				
 				showAds(Base.activateAdsPlace);
 				Base.activateAdsPlace = 0;
 			}		
@@ -51,9 +51,9 @@ public class AdsController : MonoBehaviour {
 			ChartboostSDK.Chartboost.cacheRewardedVideo(ChartboostSDK.CBLocation.GameScreen);			
 			int updateAds = 0;
 			for (int  i = 1;i<=3;i++) {
-				System.TimeSpan diff1 = System.DateTime.Now - System.DateTime.Parse(datacontroller.getAdvDate(i));
-				int td1 = diff1.Days * 24 + diff1.Hours;
-				if (td1>=4){									
+				System.TimeSpan diff = System.DateTime.Now - System.DateTime.Parse(datacontroller.getAdvDate(i));
+				int hours = diff.Days * 24 + diff.Hours;
+				if (hours>=4){									
 					StartCoroutine(setAdvParam(i));
 					StartCoroutine(setAdvSelfParam(i));
 					updateAds = 1;
@@ -91,27 +91,27 @@ public class AdsController : MonoBehaviour {
 	
 	void showSelfAds(int id_game){		
 		Vector3 posads = new Vector3(UnityEngine.Camera.main.transform.position.x,UnityEngine.Camera.main.transform.position.y+0.2f,-3f);
-		GameObject ourads1 = Instantiate(ourads, posads, Quaternion.identity) as GameObject;
-		MenuAdsOur menuads1 = ourads1.GetComponent<MenuAdsOur>();
-		menuads1.id_game = id_game;
+		GameObject ourads_created = Instantiate(ourads, posads, Quaternion.identity) as GameObject;
+		MenuAdsOur menuads = ourads_created.GetComponent<MenuAdsOur>();
+		menuads.id_game = id_game;
 	}
 	
 	void showSelfRandomAds(int num_place){		
 		string[] par = datacontroller.getAdvSelfParams(num_place).Split(',');
-		int ads_value = UnityEngine.Random.Range(1,101);
+		int ads_rand = UnityEngine.Random.Range(1,101);
 		int csize = par.Length;
-		int sc1 = 1;
-		int sc2 = 0;
+		int range_begin = 1;
+		int range_end = 0;
 		for(int i=0;i<(csize/2);i++)
 		{
-			int v1 = int.Parse(par[i]);
-			sc2 += int.Parse(par[i+(csize/2)]);
-			if ((ads_value>=sc1)&&(ads_value<=sc2)){
-				showSelfAds(v1);		
+			int id_game = int.Parse(par[i]);
+			range_end += int.Parse(par[i+(csize/2)]);
+			if ((ads_rand>=range_begin)&&(ads_rand<=range_end)){
+				showSelfAds(id_game);		
 				break;
 			}
 			else{
-				sc1 = sc2 + 1;
+				range_begin = range_end + 1;
 			}																					
 		}
 		
@@ -121,24 +121,24 @@ public class AdsController : MonoBehaviour {
 		string[] par = datacontroller.getAdvParams(num_place).Split(',');		
 		int ads_value = int.Parse(par[0]);		
 		
-		int r1 = UnityEngine.Random.Range(1,101);
-		if (r1<=ads_value){
+		int ads_rand = UnityEngine.Random.Range(1,101);
+		if (ads_rand<=ads_value){
 				
 		  int csize = par.Length -1;				
 			  
-		  int ads_value1 = UnityEngine.Random.Range(1,101);
-		  int sc1 = 1;
-		  int sc2 = 0;
+		  int oper_rand = UnityEngine.Random.Range(1,101);
+		  int range_begin = 1;
+		  int range_end = 0;
 		  for(int i=1;i<=(csize/2);i++)
 		  {					
-				int v1 = int.Parse(par[i]);
-			    sc2 += int.Parse(par[i+(csize/2)]);
-				if ((ads_value1>=sc1)&&(ads_value1<=sc2)){
-					showOperAds(v1,num_place);		
+				int num_oper = int.Parse(par[i]);
+			    range_end += int.Parse(par[i+(csize/2)]);
+				if ((oper_rand>=range_begin)&&(oper_rand<=range_end)){
+					showOperAds(num_oper,num_place);		
 					break;
 				}
 				else{
-					sc1 = sc2 + 1;
+					range_begin = range_end + 1;
 				}									
 		  }
 		  
@@ -207,8 +207,8 @@ public class AdsController : MonoBehaviour {
 		
 		string resp = Base.respDeserialize(connect);
 		try{
-			string[] ww = resp.Split(',');
-			datacontroller.setAdvUrl(ww);				
+			string[] urls = resp.Split(',');
+			datacontroller.setAdvUrl(urls);				
 		}
 		catch{}
 	}
@@ -227,8 +227,8 @@ public class AdsController : MonoBehaviour {
 		
 		string resp = Base.respDeserialize(connect);
 		try{
-			string[] ww = resp.Split(',');
-			datacontroller.setAdvBanners(ww);				
+			string[] banners = resp.Split(',');
+			datacontroller.setAdvBanners(banners);				
 		}
 		catch{}
 	}
