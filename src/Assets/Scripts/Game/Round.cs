@@ -2113,14 +2113,14 @@ public class Round : MonoBehaviour {
 			    chip = CreateChipInCell(chips[ind],cell,1,h);
 			}
 		}
-		int ind1 = this.FreeCellDown(cell);
-		if (ind1 < 0 || !isMovableChip(cell))
+		int inddown = this.FreeCellDown(cell);
+		if (inddown < 0 || !isMovableChip(cell))
 		{
 			MoveChipToCell(chip, cell,true);
 		}
 		else 
 		{
-			MoveChipToCell(chip, ind1,true);
+			MoveChipToCell(chip, inddown,true);
 		}
         if (isMovableChip(cell))
         {
@@ -2170,11 +2170,11 @@ public class Round : MonoBehaviour {
 	{
 		List<int> cmdown = new List<int>();
 		int c = ChipInCell(chip);
-        int ind1 = FreeCellDown(c, out cmdown);
-        if (ind1 >= 0)
+        int inddown = FreeCellDown(c, out cmdown);
+        if (inddown >= 0)
         {
             AddMoveFull(cmdown, chip);
-            MoveChipToCell(chip, ind1, true);
+            MoveChipToCell(chip, inddown, true);
         }
 	}
 
@@ -2183,7 +2183,7 @@ public class Round : MonoBehaviour {
 		List<int> cmdown = new List<int>();
 		List<int> cmleft = new List<int>();
 		List<int> cmright = new List<int>();
-		int ind, ind1, ind2;
+		int inddown, indleft, indright;
 		int dir = -1;
         int cell = ChipInCell(chip);
         if (cell < 0) 
@@ -2194,46 +2194,46 @@ public class Round : MonoBehaviour {
 		{
             if (dir == -1)
             {
-				ind = FreeCellDown(cell, out cmdown);
-				ind1 = FreeCellLeft(cell, out cmleft);
-				ind2 = FreeCellRight(cell, out cmright);
-                if (ind >= 0) 
+				inddown = FreeCellDown(cell, out cmdown);
+				indleft = FreeCellLeft(cell, out cmleft);
+				indright = FreeCellRight(cell, out cmright);
+                if (inddown >= 0) 
 				{
 					AddMoveFull(cmdown, chip);
-					MoveChipToCell(chip, ind, true);
+					MoveChipToCell(chip, inddown, true);
 					dir = 0;
 					continue;
 				}
-                if (ind1 >= 0 && ind2 < 0)
+                if (indleft >= 0 && indright < 0)
                 {
                     AddMoveFull(cmleft, chip);
-                    MoveChipToCell(chip, ind1, true);
+                    MoveChipToCell(chip, indleft, true);
                     dir = 1;
                     continue;
                 }
-                if (ind1 < 0 && ind2 >= 0)
+                if (indleft < 0 && indright >= 0)
                 {
                     AddMoveFull(cmright, chip);
-                    MoveChipToCell(chip, ind2, true);
+                    MoveChipToCell(chip, indright, true);
                     dir = 2;
                     continue;
                 }
-                if (ind1 >= 0 && ind2 >= 0) 
+                if (indleft >= 0 && indright >= 0) 
 				{
 					dir = Random.Range(1,3);
                     if (dir == 1)
                     {
                         AddMoveFull(cmleft, chip);
-                        MoveChipToCell(chip, ind1, true);
+                        MoveChipToCell(chip, indleft, true);
                     }
                     else
                     {
                         AddMoveFull(cmright, chip);
-                        MoveChipToCell(chip, ind2, true);
+                        MoveChipToCell(chip, indright, true);
                     }
 					continue;
 				}
-                if (ind < 0 && ind1 < 0 && ind2 < 0)
+                if (inddown < 0 && indleft < 0 && indright < 0)
                 {
 					break;
 				}
@@ -2241,38 +2241,38 @@ public class Round : MonoBehaviour {
             if (dir == 0)
             {
                 cell = ChipInCell(chip);
-                ind1 = FreeCellLeft(cell, out cmleft);
-                ind2 = FreeCellRight(cell, out cmright);
-                if (ind1 >= 0 && ind2 < 0)
+                indleft = FreeCellLeft(cell, out cmleft);
+                indright = FreeCellRight(cell, out cmright);
+                if (indleft >= 0 && indright < 0)
                 {
                     AddMoveFull(cmleft, chip);
-                    MoveChipToCell(chip,ind1,true);
+                    MoveChipToCell(chip,indleft,true);
                     dir = 1;
                     continue;
                 }
-                if (ind1 < 0 && ind2 >= 0)
+                if (indleft < 0 && indright >= 0)
                 {
                     AddMoveFull(cmright, chip);
-                    MoveChipToCell(chip,ind2,true);
+                    MoveChipToCell(chip,indright,true);
                     dir = 2;
                     continue;
                 }
-                if (ind1 >= 0 && ind2 >= 0)
+                if (indleft >= 0 && indright >= 0)
                 {
                     dir = Random.Range(1,3);
                     if (dir == 1)
                     {
                         AddMoveFull(cmleft, chip);
-                        MoveChipToCell(chip, ind1, true);
+                        MoveChipToCell(chip, indleft, true);
                     }
                     else
                     {
                         AddMoveFull(cmright, chip);
-                        MoveChipToCell(chip, ind2, true);
+                        MoveChipToCell(chip, indright, true);
                     }
                     continue;
                 }
-                if (ind1 < 0 && ind2 < 0)
+                if (indleft < 0 && indright < 0)
                 {
                     break;
                 }
@@ -2280,23 +2280,23 @@ public class Round : MonoBehaviour {
             if (dir == 1 || dir == 2)
             {
                 cell = ChipInCell(chip);
-                ind = FreeCellDown(cell, out cmdown);
-                if (ind >= 0)
+                inddown = FreeCellDown(cell, out cmdown);
+                if (inddown >= 0)
                 {
                     AddMoveFull(cmdown, chip);
-                    MoveChipToCell(chip, ind, true);
+                    MoveChipToCell(chip, inddown, true);
                     dir = 0;
                     continue;
                 }
-                if (ind < 0)
+                if (inddown < 0)
                 {
                     if (dir == 1)
                     {
-                        ind2 = FreeCellRight(cell, out cmright);
-                        if (ind2 >= 0)
+                        indright = FreeCellRight(cell, out cmright);
+                        if (indright >= 0)
                         {
                             AddMoveFull(cmright, chip);
-                            MoveChipToCell(chip, ind2, true);
+                            MoveChipToCell(chip, indright, true);
                             dir = 2;
                             continue;
                         }
@@ -2304,11 +2304,11 @@ public class Round : MonoBehaviour {
                     }
                     if (dir == 2)
                     {
-                        ind1 = FreeCellLeft(cell, out cmleft);
-                        if (ind1 >= 0)
+                        indleft = FreeCellLeft(cell, out cmleft);
+                        if (indleft >= 0)
                         {
                             AddMoveFull(cmleft, chip);
-                            MoveChipToCell(chip, ind1, true);
+                            MoveChipToCell(chip, indleft, true);
                             dir = 1;
                             continue;
                         }
@@ -2997,9 +2997,9 @@ public class Round : MonoBehaviour {
 			cfd.Sort();
 			foreach (ChipFloatDesc ch in cfd) 
 			{
-				int moco = curchip.GetComponent<ChipBehaviour>().MoveOrder;
-				int comot = cells[ch.cell].curObjLayers[1].GetComponent<ChipBehaviour>().MoveOrder;
-				if (comot < moco && curchip.GetComponent<ChipBehaviour>().MoveAfter == null) 
+				int curorder = curchip.GetComponent<ChipBehaviour>().MoveOrder;
+				int chiporder = cells[ch.cell].curObjLayers[1].GetComponent<ChipBehaviour>().MoveOrder;
+				if (chiporder < curorder && curchip.GetComponent<ChipBehaviour>().MoveAfter == null) 
 				{
 					curchip.GetComponent<ChipBehaviour>().MoveAfter = cells[ch.cell].curObjLayers[1];
 				}
