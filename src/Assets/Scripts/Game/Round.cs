@@ -362,7 +362,7 @@ public class Round : MonoBehaviour {
 			countchips = 0;
 		}
 		
-		if (Base.GamePhase == Phases.WaitUser && UserCoonectCells()) 
+		if (Base.GamePhase == Phases.WaitUser && UserConnectCells()) 
 		{
 			ClearBacklights();
 			StopHint();
@@ -948,7 +948,7 @@ public class Round : MonoBehaviour {
 		}
 	}
 	
-	bool CombinationsExits ()
+	bool CombinationsExists ()
 	{
 		return false;
 	}
@@ -1320,7 +1320,7 @@ public class Round : MonoBehaviour {
 				randchips.RemoveAt(0);
 			}
 		}
-		if ((!MatchesExists() || CombinationsExits()) && tries < 100)
+		if ((!MatchesExists() || CombinationsExists()) && tries < 100)
 		{
 			ShuffleChips(tries + 1);
 		}
@@ -1422,7 +1422,7 @@ public class Round : MonoBehaviour {
         return cur;
 	}
 
-	bool UserCoonectCells()
+	bool UserConnectCells()
 	{
 		if (BaseController.touchEvent(PhasesTouch.Began) || BaseController.touchEvent(PhasesTouch.Moved))
 		{
@@ -1615,8 +1615,7 @@ public class Round : MonoBehaviour {
 	void CreateLine(int cellcur, int celllast)
 	{
 		int subtypecur = cells[cellcur].curObjLayers[1].GetComponent<ChipBehaviour>().SubtypeChip;
-		int ns = 0;
-		ns = subtypecur - 1; 
+		int ns = subtypecur - 1; 
 		ns = ns > 0 ? ns : 0;
 		
 		Vector3 linexy = new Vector3(cells[cellcur].field.transform.position.x, cells[cellcur].field.transform.position.y, Base.zLayer(2) + 0.05f);
@@ -1932,8 +1931,7 @@ public class Round : MonoBehaviour {
 						CreateBacklight(i);
 						if (chin.GetComponent<ChipBehaviour>().typeChip == TypeChip.ChipSimple)
 						{
-							int m = i % 2;
-							if (m == 0) 
+							if (i % 2 == 0) 
 							{
 								CreateBackLightVDin(i);
 							}
@@ -2045,7 +2043,7 @@ public class Round : MonoBehaviour {
 				randchips.RemoveAt(0);				
 			}
 		}
-		if ((!MatchesExists() || CombinationsExits()) && tries < 100) 
+		if ((!MatchesExists() || CombinationsExists()) && tries < 100) 
 		{
 			ShuffleChipsInit(tries + 1);
 		}
