@@ -5,20 +5,20 @@ public class RoundBackground : MonoBehaviour
 
 	void OnEnable()
 	{
-		InterfaceController.OnRotateSecond += SetBackround;
+		InterfaceController.OnRotateSecond += SetBackground;
 	}
 
 	void OnDisable()
 	{
-		InterfaceController.OnRotateSecond -= SetBackround;
+		InterfaceController.OnRotateSecond -= SetBackground;
 	}
 
 	void Start ()
 	{
-		SetBackround ();
+		SetBackground ();
 	}
 	
-	void SetBackround ()
+	void SetBackground ()
 	{
         gameObject.transform.localScale = Base.GetBoxScale();
 

@@ -2866,16 +2866,16 @@ public class Round : MonoBehaviour {
 
 	public int ChipInCell(GameObject chip)
 	{
-        int searhcell = -1;
+        int searchcell = -1;
         for (int i = 0; i < cells.Length; i++)
         {
             if (cells[i].curObjLayers[1] == chip)
             {
-                searhcell = i;
+                searchcell = i;
                 break;
             }
         }
-		return searhcell;
+		return searchcell;
 	}
 	
 	public GameObject ChipInCellDeFacto(int cell)
