@@ -94,26 +94,26 @@ public class MenuEnergy : MonoBehaviour {
 		{
 			TimeSpan timespan=DateTime.Now-DateTime.Parse(hudmapenergy.dateEnergy);
 		
-			int h=timespan.Days*24+timespan.Hours;
-			int m=timespan.Minutes;
-			int s=timespan.Seconds;
+			int hours=timespan.Days*24+timespan.Hours;
+			int minutes=timespan.Minutes;
+			int seconds=timespan.Seconds;
 		
-			int hh=0-h;
-			int mm=14-m;
-			int ss=59-s;
+			int showhours=0-hours;
+			int showminutes=14-minutes;
+			int showseconds=59-seconds;
 			
-			string sss;
+			string textminutes;
 		
-			if(mm<10) sss="0"+mm.ToString();
-			else sss=mm.ToString();
+			if(showminutes<10) textminutes="0"+showminutes.ToString();
+			else textminutes=showminutes.ToString();
 		
-			string lll;
+			string textseconds;
 		
-			if(ss<10) lll="0"+ss.ToString();
-			else lll=ss.ToString();
+			if(showseconds<10) textseconds="0"+showseconds.ToString();
+			else textseconds=showseconds.ToString();
 		
-			if(hh>=0 & mm>=0 & ss>=0){
-				texttimer.text=sss+":"+lll;
+			if(showhours>=0 & showminutes>=0 & showseconds>=0){
+				texttimer.text=textminutes+":"+textseconds;
 			}
 		}
 	}
