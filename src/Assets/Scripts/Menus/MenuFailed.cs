@@ -109,8 +109,8 @@ public class MenuFailed : MonoBehaviour {
 		int count;
 		GameObject pivot;
 		GameObject pivot_count;
-		int countcompleteTtask;
-		int counttasktask;
+		int countcomplete;
+		int counttask;
 		
 		count=currentRound.tasks.Length;
 		for(int i=0;i<count;i++) 
@@ -124,22 +124,22 @@ public class MenuFailed : MonoBehaviour {
 			pivot_count=Base.getChildObjectByName(pivot,"pivot_task_count");
 			
 			//task count
-			countcompleteTtask=hudtarget.GetTaskCountAll(i);
-			counttasktask=currentRound.tasks[i].count;
+			countcomplete=hudtarget.GetTaskCountAll(i);
+			counttask=currentRound.tasks[i].count;
 			
-			if(currentRound.typround==default(RoundType) || currentRound.typround==RoundType.Crystal || currentRound.typround==RoundType.Sand || currentRound.typround==RoundType.Scores)
+			if(currentRound.typround==RoundType.Simple || currentRound.typround==RoundType.Crystal || currentRound.typround==RoundType.Sand || currentRound.typround==RoundType.Scores)
 			{
-				GameObject comt;
+				GameObject counttext;
 				
-				if(countcompleteTtask>=counttasktask){
-				 	comt=Instantiate(gamecontroller.task_count_complete_text,pivot_count.transform.position,Quaternion.identity) as GameObject;	
+				if(countcomplete>=counttask){
+				 	counttext=Instantiate(gamecontroller.task_count_complete_text,pivot_count.transform.position,Quaternion.identity) as GameObject;	
 			 	}
 			 	else{
-				 	comt=Instantiate(gamecontroller.task_count_failed_text,pivot_count.transform.position,Quaternion.identity) as GameObject;		
+				 	counttext=Instantiate(gamecontroller.task_count_failed_text,pivot_count.transform.position,Quaternion.identity) as GameObject;		
 					}
-				Base.getChildObjectByName(comt,"text").GetComponent<TextMesh>().text=countcompleteTtask.ToString()+"/"+counttasktask.ToString();
-				comt.transform.localScale=pivot_count.transform.lossyScale;
-				comt.transform.parent=gameObject.transform;
+				Base.getChildObjectByName(counttext,"text").GetComponent<TextMesh>().text=countcomplete.ToString()+"/"+counttask.ToString();
+				counttext.transform.localScale=pivot_count.transform.lossyScale;
+				counttext.transform.parent=gameObject.transform;
 			}
 		}
 	}
