@@ -36,13 +36,13 @@ public class FBFriendRow : MonoBehaviour
 			portrait.renderer.material.mainTexture = texTemp;
 		
 		string name = Base.friendName[numRow];
-		TextMesh frienName = Base.getChildObjectByName(gameObject, "name").GetComponent<TextMesh>() as TextMesh;
+		TextMesh nameText = Base.getChildObjectByName(gameObject, "name").GetComponent<TextMesh>();
 		int indexSpace = name.IndexOf(" ");
 		if (indexSpace > 0) 
 			name = name.Substring(0, indexSpace);
 		if (name.Length > 20)
 			name = name.Substring(0, 10);
-		frienName.text = name;
+		nameText.text = name;
 		
 		countRow = Base.friendName.Count;
 		

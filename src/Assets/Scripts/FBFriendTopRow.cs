@@ -24,16 +24,16 @@ public class FBFriendTopRow : MonoBehaviour {
 			portrait.renderer.material.mainTexture = texTemp;
 		
 		string name = Base.topfriendName[numRow];
-		TextMesh frienName = Base.getChildObjectByName(gameObject, "name").GetComponent<TextMesh>() as TextMesh;
+		TextMesh nameText = Base.getChildObjectByName(gameObject, "name").GetComponent<TextMesh>();
 		int indexSpace = name.IndexOf(" ");
 		if (indexSpace > 0) 
 			name = name.Substring(0, indexSpace);
 		if (name.Length > 20)
 			name = name.Substring(0, 10);
-		frienName.text = name;
+		nameText.text = name;
 		
 		box = Base.getChildObjectByName(gameObject, "b_box");
-		checkBox = box.GetComponentInChildren<SpriteRenderer>() as SpriteRenderer;
+		checkBox = box.GetComponentInChildren<SpriteRenderer>();
 		
 		TextMesh scores = Base.getChildObjectByName(gameObject, "scores").GetComponent<TextMesh>();
 		scores.text = Base.topfriendScore[numRow].ToString();
@@ -44,8 +44,7 @@ public class FBFriendTopRow : MonoBehaviour {
 		
 		// Подаренное сердце
 		if (Base.topfriendBox[numRow] == 1) {
-			Sprite sprite = Base.getSpriteFromAtlas("atlas_menu02", "fb_heart_off");
-			checkBox.sprite = sprite;
+			checkBox.sprite = Base.getSpriteFromAtlas("atlas_menu02", "fb_heart_off");
 		}
     }
 	
@@ -56,8 +55,7 @@ public class FBFriendTopRow : MonoBehaviour {
 			
 			// Отметить строку на приглашение
 			Base.topfriendBox[numRow] = 1;
-			Sprite sprite = Base.getSpriteFromAtlas("atlas_menu02", "fb_heart_off");
-			checkBox.sprite = sprite;
+			checkBox.sprite = Base.getSpriteFromAtlas("atlas_menu02", "fb_heart_off");
 			
 			// Послать приглашение
 			Base.sendMessageToObject("InterfaceController", "SendTopListLivesReguests");

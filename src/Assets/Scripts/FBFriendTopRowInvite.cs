@@ -24,16 +24,16 @@ public class FBFriendTopRowInvite : MonoBehaviour {
 			portrait.renderer.material.mainTexture = texTemp;
 		
 		string name = Base.InviteFriendName[numRow];
-		TextMesh frienName = Base.getChildObjectByName(gameObject, "name").GetComponent<TextMesh>() as TextMesh;
+		TextMesh nameText = Base.getChildObjectByName(gameObject, "name").GetComponent<TextMesh>();
 		int indexSpace = name.IndexOf(" ");
 		if (indexSpace > 0) 
 			name = name.Substring(0, indexSpace);
 		if (name.Length > 20)
 			name = name.Substring(0, 10);
-		frienName.text = name;
+		nameText.text = name;
 		
 		box = Base.getChildObjectByName(gameObject, "b_box");
-		checkBox = box.GetComponentInChildren<SpriteRenderer>() as SpriteRenderer;
+		checkBox = box.GetComponentInChildren<SpriteRenderer>();
     }
 	
 	void Update() {
@@ -43,8 +43,7 @@ public class FBFriendTopRowInvite : MonoBehaviour {
 			
 			// Отметить строку на приглашение
 			Base.InviteFriendBox[numRow] = 1;
-			Sprite sprite = Base.getSpriteFromAtlas("atlas_menu01", "b_close");
-			checkBox.sprite = sprite;
+			checkBox.sprite = Base.getSpriteFromAtlas("atlas_menu01", "b_close");
 			
 			sendInvite(numRow);
 		}

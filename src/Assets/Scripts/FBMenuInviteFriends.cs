@@ -74,16 +74,16 @@ public class FBMenuInviteFriends : MonoBehaviour {
 		GameObject pivot = Base.getChildObjectByName(gameObject, "rows_pivot");
 		
 		float topPosY = gameObject.transform.position.y + 1.0f * pivot.transform.lossyScale.y;
-		Vector3 vector = new Vector3(gameObject.transform.position.x, topPosY, gameObject.transform.position.z - 0.1f);
+		Vector3 rowPos = new Vector3(gameObject.transform.position.x, topPosY, gameObject.transform.position.z - 0.1f);
 		
 		for (int i = 0; i < Base.friendId.Count; i++) {
 			
-			GameObject row = Instantiate(friendRow, vector, transform.rotation) as GameObject;
+			GameObject row = Instantiate(friendRow, rowPos, transform.rotation) as GameObject;
 			row.GetComponent<FBFriendRow>().numRow = i;
 			row.transform.localScale = pivot.transform.lossyScale;
 			row.transform.parent = pivot.transform;
 			
-			vector = new Vector3(vector.x, vector.y - 1.8f * pivot.transform.lossyScale.y, vector.z);
+			rowPos = new Vector3(rowPos.x, rowPos.y - 1.8f * pivot.transform.lossyScale.y, rowPos.z);
 			
 			friendRows.Add(row);
 		}
@@ -123,9 +123,9 @@ public class FBMenuInviteFriends : MonoBehaviour {
 		
 		if (Base.friendPhoto.Count > 0) {
 			while (indexes.Count < Base.friendPhoto.Count) {
-				int val = (int)Random.Range(0, Base.friendPhoto.Count);
-				if (!indexes.Contains(val)) {
-					indexes.Add(val);
+				int index = Random.Range(0, Base.friendPhoto.Count);
+				if (!indexes.Contains(index)) {
+					indexes.Add(index);
 				}
 				if (indexes.Count == count) {
 					break;
