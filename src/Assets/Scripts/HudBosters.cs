@@ -202,11 +202,11 @@ public class HudBosters : MonoBehaviour {
 	private void CreateTaptoset(){
 		DeleteTaptoset();
         if (Base.ScreenOrient() == GameOrient.Landscape && Camera.main.aspect > 1.2) {
-            Vector3 taptoseboosterslandscape = Base.getChildObjectByName(hudbosterslandscape, "pivot_taptoset").transform.position;
-			taptosetcur = Instantiate(taptosetLandscape, taptoseboosterslandscape, Quaternion.identity) as GameObject;
+            Vector3 taptosetpos = Base.getChildObjectByName(hudbosterslandscape, "pivot_taptoset").transform.position;
+			taptosetcur = Instantiate(taptosetLandscape, taptosetpos, Quaternion.identity) as GameObject;
 		}else{
-			Vector3 taptoseboostersportrait = Base.getChildObjectByName(hudbostersportrait,"pivot_taptoset").transform.position;
-			taptosetcur = Instantiate(taptosetPortrait, taptoseboostersportrait, Quaternion.identity) as GameObject;
+			Vector3 taptosetpos = Base.getChildObjectByName(hudbostersportrait,"pivot_taptoset").transform.position;
+			taptosetcur = Instantiate(taptosetPortrait, taptosetpos, Quaternion.identity) as GameObject;
 		}
 	}
 	

@@ -26,8 +26,6 @@ public class HudMapCoins : MonoBehaviour {
     {
         GameObject go = GameObject.Find("textCoins");
         TextMesh tm = go.GetComponent(typeof(TextMesh)) as TextMesh;
-        int count = sdata.coins_count;
-
-        tm.text = count.ToString();
+        tm.text = sdata.coins_count.ToString();
     }
 }

@@ -147,24 +147,21 @@ public class MenuComplete : MonoBehaviour {
 	private void PlayStar1(){
 		int result=hudtarget.GetScore();
 		if(result>=currentRound.grid.star1){
-			Animation animation=Base.getChildObjectByName(gameObject,"star1").GetComponent<Animation>();
-			animation.Play("star");
+			Base.getChildObjectByName(gameObject,"star1").GetComponent<Animation>().Play("star");
 		}
 	}
 	
 	private void PlayStar2() {
 		int result=hudtarget.GetScore();
 		if(result>=currentRound.grid.star2){
-			Animation animation=Base.getChildObjectByName(gameObject,"star2").GetComponent<Animation>();
-			animation.Play("star");
+			Base.getChildObjectByName(gameObject,"star2").GetComponent<Animation>().Play("star");
 		}
 	}
 	
 	private void PlayStar3() {
 		int result=hudtarget.GetScore();
 		if(result>=currentRound.grid.star3){
-			Animation animation=Base.getChildObjectByName(gameObject,"star3").GetComponent<Animation>();
-			animation.Play("star");
+			Base.getChildObjectByName(gameObject,"star3").GetComponent<Animation>().Play("star");
 		}
 	}
 	

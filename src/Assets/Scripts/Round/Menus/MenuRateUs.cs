@@ -31,8 +31,7 @@ public class MenuRateUs : MonoBehaviour {
 		}
 		
 		if (BaseController.touchEventBeganByObject(gameObject, "b_rateus")) {			
-			string adv_url = Base.dataController().getAdvUrl(Base.idGame);
-			Application.OpenURL(adv_url);			
+			Application.OpenURL(Base.dataController().getAdvUrl(Base.idGame));			
 			Base.GamePhase = prevPhase;
 			Base.SubGamePhase = SubPhases.None;
 			Destroy(gameObject);
