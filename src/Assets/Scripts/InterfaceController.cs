@@ -156,15 +156,15 @@ public class InterfaceController : MonoBehaviour
     void RequestAboutMyPermissionsResponse(FBResult result)
     {           
         var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-        var lstypackages = new List<object>();
-        if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
-        if (lstypackages.Count > 0)
-            for (int i = 0; i < lstypackages.Count; i++)
+        var data = new List<object>();
+        if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
+        if (data.Count > 0)
+            for (int i = 0; i < data.Count; i++)
             {
-                var dic1 = (Dictionary<string, object>)lstypackages[i];
+                var permission = (Dictionary<string, object>)data[i];
                 var entry = new Dictionary<string, string>();
-                entry["permission"] = (string)dic1["permission"];
-                entry["status"] = (string)dic1["status"];
+                entry["permission"] = (string)permission["permission"];
+                entry["status"] = (string)permission["status"];
                 if (entry["permission"] == "user_friends")
                 {
                     if (entry["status"] == "granted") Base.isPermissionFriends = true;
@@ -230,25 +230,25 @@ public class InterfaceController : MonoBehaviour
     void CacheInviteFriendsResponse(FBResult result)
     {
         var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-        var lstypackages = new List<object>();
-        if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
-        if (lstypackages.Count > 0)
+        var data = new List<object>();
+        if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
+        if (data.Count > 0)
         {
-            int lng = lstypackages.Count;
+            int lng = data.Count;
             lng = lng > 50 ? 50 : lng;
             for (int i = 0; i < lng; i++)
             {
-                var dic1 = (Dictionary<string, object>)lstypackages[i];
+                var friend = (Dictionary<string, object>)data[i];
                 var entry = new Dictionary<string, string>();
-                entry["id"] = (string)dic1["id"];
-                entry["name"] = (string)dic1["name"];
-                var dic2 = (Dictionary<string, object>)dic1["picture"];
-                var dic3 = (Dictionary<string, object>)dic2["data"];
-                var entry1 = new Dictionary<string, string>();
-                entry1["url"] = (string)dic3["url"];
-                Base.InviteFriendId.Add((string)dic1["id"]);
-                Base.InviteFriendName.Add((string)dic1["name"]);
-                Base.InviteFriendPhoto.Add((string)dic3["url"]);
+                entry["id"] = (string)friend["id"];
+                entry["name"] = (string)friend["name"];
+                var picture = (Dictionary<string, object>)friend["picture"];
+                var pictureData = (Dictionary<string, object>)picture["data"];
+                var pictureEntry = new Dictionary<string, string>();
+                pictureEntry["url"] = (string)pictureData["url"];
+                Base.InviteFriendId.Add((string)friend["id"]);
+                Base.InviteFriendName.Add((string)friend["name"]);
+                Base.InviteFriendPhoto.Add((string)pictureData["url"]);
                 Base.InviteFriendBox.Add(0);
             }
         }
@@ -282,26 +282,26 @@ public class InterfaceController : MonoBehaviour
             List<string> ConvertNametoId = new List<string>();
             string friends = string.Empty;
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-            var lstypackages = new List<object>();
-            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
-            if (lstypackages.Count > 0)
+            var data = new List<object>();
+            if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
+            if (data.Count > 0)
             {
-                int lng = lstypackages.Count;
+                int lng = data.Count;
                 lng = lng > 50 ? 50 : lng;
                 for (int i = 0; i < lng; i++)
                 {
-                    var dic1 = (Dictionary<string, object>)lstypackages[i];
+                    var friend = (Dictionary<string, object>)data[i];
                     var entry = new Dictionary<string, string>();
-                    entry["id"] = (string)dic1["id"];
-                    entry["name"] = (string)dic1["name"];
+                    entry["id"] = (string)friend["id"];
+                    entry["name"] = (string)friend["name"];
                     ConvertNametoId.Add(Base.GetUnicodeString(entry["name"]));
-                    var dic2 = (Dictionary<string, object>)dic1["picture"];
-                    var dic3 = (Dictionary<string, object>)dic2["data"];
-                    var entry1 = new Dictionary<string, string>();
-                    entry1["url"] = (string)dic3["url"];
-                    Base.friendId.Add((string)dic1["id"]);
-                    Base.friendName.Add((string)dic1["name"]);
-                    Base.friendPhoto.Add((string)dic3["url"]);
+                    var picture = (Dictionary<string, object>)friend["picture"];
+                    var pictureData = (Dictionary<string, object>)picture["data"];
+                    var pictureEntry = new Dictionary<string, string>();
+                    pictureEntry["url"] = (string)pictureData["url"];
+                    Base.friendId.Add((string)friend["id"]);
+                    Base.friendName.Add((string)friend["name"]);
+                    Base.friendPhoto.Add((string)pictureData["url"]);
                     Base.friendBox.Add(0);
                     Base.friendInvite.Add(1);
                     if (friends == string.Empty)
@@ -352,14 +352,14 @@ public class InterfaceController : MonoBehaviour
         string friends = string.Empty;
         string msg = "Join to " + Base.nameGame + " adventures with me";
         int amount = Base.friendName.Count;
-        List<string> ftoint = new List<string>();
+        List<string> recipients = new List<string>();
         int reward = 0;
         earnedmenu = null;
         for (int i = 0; i < amount; i++)
         {
             if (Base.friendBox[i] == 1)
             {
-                ftoint.Add(Base.friendId[i]);
+                recipients.Add(Base.friendId[i]);
                 if (friends == string.Empty)
                     friends = Base.GetUnicodeString(Base.friendName[i]);
                 else
@@ -367,9 +367,9 @@ public class InterfaceController : MonoBehaviour
                 if(Base.friendInvite[i] == 0) reward++;
             }
         }
-        if (ftoint.Count != 0)
+        if (recipients.Count != 0)
         {
-            string[] groupfIds = ftoint.ToArray();
+            string[] groupfIds = recipients.ToArray();
             FB.AppRequest(msg, null, string.Empty, groupfIds, string.Empty, Base.nameGame, inviteReguestsCallback);
             StartCoroutine(SaveInvites(friends));
             if (reward > 0)
@@ -420,20 +420,20 @@ public class InterfaceController : MonoBehaviour
         if (Base.isPermissionFriends)
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-            var lstypackages = new List<object>();
-            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
-            if (lstypackages.Count > 0)
+            var data = new List<object>();
+            if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
+            if (data.Count > 0)
             {
-                int lng = lstypackages.Count;
+                int lng = data.Count;
                 lng = lng > 50 ? 50 : lng;
                 for (int i = 0; i < lng; i++)
                 {
-                    var dic1 = (Dictionary<string, object>)lstypackages[i];
+                    var friend = (Dictionary<string, object>)data[i];
                     var entry = new Dictionary<string, string>();
-                    entry["id"] = (string)dic1["id"];
-                    entry["name"] = (string)dic1["name"];
-                    Base.friendId.Add((string)dic1["id"]);
-                    Base.friendName.Add((string)dic1["name"]);
+                    entry["id"] = (string)friend["id"];
+                    entry["name"] = (string)friend["name"];
+                    Base.friendId.Add((string)friend["id"]);
+                    Base.friendName.Add((string)friend["name"]);
                     Base.friendPhoto.Add(string.Empty);
                     Base.friendBox.Add(0);
                 }
@@ -461,20 +461,20 @@ public class InterfaceController : MonoBehaviour
         if (Base.isPermissionFriends)
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-            var lstypackages = new List<object>();
-            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
-            if (lstypackages.Count > 0)
+            var data = new List<object>();
+            if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
+            if (data.Count > 0)
             {
-                int lng = lstypackages.Count;
+                int lng = data.Count;
                 lng = lng > 50 ? 50 : lng;
                 for (int i = 0; i < lng; i++)
                 {
-                    var dic1 = (Dictionary<string, object>)lstypackages[i];
+                    var friend = (Dictionary<string, object>)data[i];
                     var entry = new Dictionary<string, string>();
-                    entry["id"] = (string)dic1["id"];
-                    entry["name"] = (string)dic1["name"];
-                    Base.friendId.Add((string)dic1["id"]);
-                    Base.friendName.Add((string)dic1["name"]);
+                    entry["id"] = (string)friend["id"];
+                    entry["name"] = (string)friend["name"];
+                    Base.friendId.Add((string)friend["id"]);
+                    Base.friendName.Add((string)friend["name"]);
                     Base.friendPhoto.Add(string.Empty);
                     Base.friendBox.Add(0);
                 }
@@ -488,15 +488,15 @@ public class InterfaceController : MonoBehaviour
     {     
         string msg = "I need more lives for beat a rounds, help";
         int amount = Base.friendName.Count;
-        List<string> ftoint = new List<string>();        
+        List<string> recipients = new List<string>();        
         for (int i = 0; i < amount; i++)
         {
             if (Base.friendBox[i] == 1)
-                ftoint.Add(Base.friendId[i]);         
+                recipients.Add(Base.friendId[i]);         
         }
-        if (ftoint.Count != 0)
+        if (recipients.Count != 0)
         {
-            string[] groupfIds = ftoint.ToArray();   
+            string[] groupfIds = recipients.ToArray();   
             FB.AppRequest(msg, OGActionType.AskFor, FBidLife, groupfIds, string.Empty, Base.nameGame, AskCallback);
         }
     }
@@ -504,15 +504,15 @@ public class InterfaceController : MonoBehaviour
     {
         string msg = "I need key for open location, help";
         int amount = Base.friendName.Count;
-        List<string> ftoint = new List<string>();
+        List<string> recipients = new List<string>();
         for (int i = 0; i < amount; i++)
         {
             if (Base.friendBox[i] == 1)
-                ftoint.Add(Base.friendId[i]);
+                recipients.Add(Base.friendId[i]);
         }
-        if (ftoint.Count != 0)
+        if (recipients.Count != 0)
         {
-            string[] groupfIds = ftoint.ToArray();
+            string[] groupfIds = recipients.ToArray();
             FB.AppRequest(msg, OGActionType.AskFor, FBidKey, groupfIds, string.Empty, Base.nameGame, AskCallback);
         }
     }
@@ -542,30 +542,30 @@ public class InterfaceController : MonoBehaviour
         if (Base.isPermissionFriends)
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-            var lstypackages = new List<object>();
-            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
+            var data = new List<object>();
+            if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
 
-            if (lstypackages.Count > 0)
+            if (data.Count > 0)
             {
-                for (int i = 0; i < lstypackages.Count; i++)
+                for (int i = 0; i < data.Count; i++)
                 {
-                    var dic1 = (Dictionary<string, object>)lstypackages[i];
+                    var request = (Dictionary<string, object>)data[i];
                     var entry = new Dictionary<string, string>();
-                    entry["id"] = (string)dic1["id"];
-                    entry["message"] = (string)dic1["message"];
-                    var dic2 = (Dictionary<string, object>)dic1["from"];
-                    var entry1 = new Dictionary<string, string>();
-                    entry1["id"] = (string)dic2["id"];
-                    entry1["name"] = (string)dic2["name"];
+                    entry["id"] = (string)request["id"];
+                    entry["message"] = (string)request["message"];
+                    var sender = (Dictionary<string, object>)request["from"];
+                    var senderEntry = new Dictionary<string, string>();
+                    senderEntry["id"] = (string)sender["id"];
+                    senderEntry["name"] = (string)sender["name"];
                     if (entry["message"].Contains("I need more lives")) Base.messageType.Add(0);
                     else if (entry["message"].Contains("I give you life")) Base.messageType.Add(1);
                     else if (entry["message"].Contains("I need key")) Base.messageType.Add(2);
                     else if (entry["message"].Contains("I give you key")) Base.messageType.Add(3);
                     else continue;
-                    Base.friendId.Add((string)dic2["id"]);
-                    Base.friendName.Add((string)dic2["name"]);
+                    Base.friendId.Add((string)sender["id"]);
+                    Base.friendName.Add((string)sender["name"]);
                     Base.messageBox.Add(0);
-                    Base.messageId.Add((string)dic1["id"]);
+                    Base.messageId.Add((string)request["id"]);
                 }
             }
         }
@@ -585,21 +585,21 @@ public class InterfaceController : MonoBehaviour
         if (Base.isPermissionFriends)
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-            var lstypackages = new List<object>();
-            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
-            Base.hudMap("top_right").SetCountMail(lstypackages.Count);
+            var data = new List<object>();
+            if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
+            Base.hudMap("top_right").SetCountMail(data.Count);
         }
     }
     void SendMessagesReguests()
     {   // life
-        List<string> ftoint = new List<string>();
+        List<string> recipients = new List<string>();
         int lifecount = 0;
         for (int i = 0; i < Base.messageId.Count; i++)
         {
             if (Base.messageType[i] == 0)
             {
                 if (Base.messageBox[i] == 1)
-                    ftoint.Add(Base.friendId[i]);                
+                    recipients.Add(Base.friendId[i]);                
             }
             else
                 if (Base.messageType[i] == 1)
@@ -611,21 +611,21 @@ public class InterfaceController : MonoBehaviour
         if (lifecount > 0)
             datacontroller.SetEnergyCount(lifecount, SetEnergyCountCallback);
         
-        if (ftoint.Count > 0)
+        if (recipients.Count > 0)
         {
             string msg = "I give you life for beat a rounds";
-            string[] groupfIds = ftoint.ToArray();
+            string[] groupfIds = recipients.ToArray();
             FB.AppRequest(msg, OGActionType.Send, FBidLife, groupfIds, string.Empty, Base.nameGame, sendMessagesReguestsCallback);
         }
         // key
         string keysid = string.Empty;
-        ftoint.Clear();
+        recipients.Clear();
         for (int i = 0; i < Base.messageId.Count; i++)
         {
             if (Base.messageType[i] == 2)
             {
                 if (Base.messageBox[i] == 1)
-                    ftoint.Add(Base.friendId[i]);
+                    recipients.Add(Base.friendId[i]);
             }
             else
                 if (Base.messageType[i] == 3)
@@ -643,22 +643,22 @@ public class InterfaceController : MonoBehaviour
         }
         if (keysid != string.Empty)
         {
-            string[] keysid1 = keysid.Split(',');
+            string[] keyIds = keysid.Split(',');
             datacontroller.GetLocation(-1, delegate(DataResult sdata)
             {
                 if (!sdata.location_date.Contains("2099"))
                 { // was opened
                     string keys = sdata.location_key1 + "," + sdata.location_key2 + "," + sdata.location_key3;
-                    for (int j = 0; j < keysid1.Length; j++)
+                    for (int j = 0; j < keyIds.Length; j++)
                     {
-                        if (!keys.Contains(keysid1[j]))
+                        if (!keys.Contains(keyIds[j]))
                         {
-                            if (sdata.location_key1 == "0") sdata.location_key1 = keysid1[j];
+                            if (sdata.location_key1 == "0") sdata.location_key1 = keyIds[j];
                             else
-                                if (sdata.location_key2 == "0") sdata.location_key2 = keysid1[j];
+                                if (sdata.location_key2 == "0") sdata.location_key2 = keyIds[j];
                             else
-                                if (sdata.location_key3 == "0") sdata.location_key3 = keysid1[j];
-                            keys = keys + "," + keysid1[j];
+                                if (sdata.location_key3 == "0") sdata.location_key3 = keyIds[j];
+                            keys = keys + "," + keyIds[j];
                         }
                     }
                 }
@@ -667,10 +667,10 @@ public class InterfaceController : MonoBehaviour
                 delegate(DataResult servresp) { gamecontroller.CheckStateLocations(); });
             });
         }
-        if (ftoint.Count > 0)
+        if (recipients.Count > 0)
         {
             string msg = "I give you key for open a location";
-            string[] groupfIds = ftoint.ToArray();
+            string[] groupfIds = recipients.ToArray();
             FB.AppRequest(msg, OGActionType.Send, FBidKey, groupfIds, string.Empty, Base.nameGame, sendMessagesReguestsCallback);
         }
         Base.hudMap("top_right").SetCountMail(0);
@@ -708,14 +708,14 @@ public class InterfaceController : MonoBehaviour
     void feedCallback(FBResult result) { }
     void SendTopListLivesReguests()
     {
-        List<string> ftoint = new List<string>();
+        List<string> recipients = new List<string>();
         for (int i = 0; i < Base.topfriendId.Count; i++)
             if (Base.topfriendBox[i] == 1 && Base.topfriendId[i] != FB.UserId)
-                ftoint.Add(Base.topfriendId[i]);
-        if (ftoint.Count > 0)
+                recipients.Add(Base.topfriendId[i]);
+        if (recipients.Count > 0)
         {
             string msg = "I give you life for beat a rounds";
-            string[] groupfIds = ftoint.ToArray();
+            string[] groupfIds = recipients.ToArray();
             FB.AppRequest(msg, OGActionType.Send, FBidLife, groupfIds, string.Empty, Base.nameGame,
                             SendTopListLivesReguestsCallback);
         }
@@ -729,18 +729,18 @@ public class InterfaceController : MonoBehaviour
     void TopLevelfriendsResponse(FBResult result)
     {        
         var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-        var lstypackages = new List<object>();
-        if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
+        var data = new List<object>();
+        if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
         string friends = string.Empty;
-        if (lstypackages.Count > 0)
+        if (data.Count > 0)
         {
-            int lng = lstypackages.Count;
+            int lng = data.Count;
             lng = lng > 50 ? 50 : lng;
             for (int i = 0; i < lng; i++)
             {
-                var dic1 = (Dictionary<string, object>)lstypackages[i];
-                if (friends == string.Empty) friends = (string)dic1["id"];
-                else friends = friends + "," + (string)dic1["id"];
+                var friend = (Dictionary<string, object>)data[i];
+                if (friends == string.Empty) friends = (string)friend["id"];
+                else friends = friends + "," + (string)friend["id"];
             }            
         }
         StartCoroutine(TopListLevels(friends));
@@ -809,20 +809,20 @@ public class InterfaceController : MonoBehaviour
         if (Base.isPermissionFriends)
         {
             var dic = Json.Deserialize(result.Text) as Dictionary<string, object>;
-            var lstypackages = new List<object>();
-            if (dic != null && dic.ContainsKey("data")) lstypackages = (List<object>)dic["data"];
-            if (lstypackages.Count > 0)
+            var data = new List<object>();
+            if (dic != null && dic.ContainsKey("data")) data = (List<object>)dic["data"];
+            if (data.Count > 0)
             {
-                int lng = lstypackages.Count;
+                int lng = data.Count;
                 lng = lng > 50 ? 50 : lng;
                 for (int i = 0; i < lng; i++)
                 {
-                    var dic1 = (Dictionary<string, object>)lstypackages[i];
+                    var friend = (Dictionary<string, object>)data[i];
                     var entry = new Dictionary<string, string>();
-                    entry["id"] = (string)dic1["id"];
-                    entry["name"] = (string)dic1["name"];
-                    Base.friendId.Add((string)dic1["id"]);
-                    Base.friendName.Add((string)dic1["name"]);
+                    entry["id"] = (string)friend["id"];
+                    entry["name"] = (string)friend["name"];
+                    Base.friendId.Add((string)friend["id"]);
+                    Base.friendName.Add((string)friend["name"]);
                     Base.friendPhoto.Add(string.Empty);
                     Base.friendBox.Add(0);
                 }
@@ -836,15 +836,15 @@ public class InterfaceController : MonoBehaviour
     {
         string msg = "I give you life for beat a rounds";
         int amount = Base.friendName.Count;
-        List<string> ftoint = new List<string>();
+        List<string> recipients = new List<string>();
         for (int i = 0; i < amount; i++)
         {
             if (Base.friendBox[i] == 1)
-                ftoint.Add(Base.friendId[i]);
+                recipients.Add(Base.friendId[i]);
         }
-        if (ftoint.Count != 0)
+        if (recipients.Count != 0)
         {
-            string[] groupfIds = ftoint.ToArray();
+            string[] groupfIds = recipients.ToArray();
             FB.AppRequest(msg, OGActionType.Send, FBidLife, groupfIds, string.Empty, Base.nameGame, sendLivesCallback);
         }
     }
@@ -918,13 +918,13 @@ public class InterfaceController : MonoBehaviour
         yield return connect;
         string resp = Base.respDeserialize(connect);
         string[] parameters = resp.Split(',');
-        AdditionalParameters addpram = new AdditionalParameters();
+        AdditionalParameters addparams = new AdditionalParameters();
         foreach(string p in parameters) {
             string[] param = p.Split(':');                        
             AddParam paramitem = new AddParam(param[0], param[1]);
-            addpram.paramlist.Add(paramitem);
+            addparams.paramlist.Add(paramitem);
         }
-        Base.SerializeToXmlFile<AdditionalParameters>("AddParams", addpram);
+        Base.SerializeToXmlFile<AdditionalParameters>("AddParams", addparams);
     }
     void SetOrientScreen()
     {
