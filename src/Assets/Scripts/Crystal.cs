@@ -50,16 +50,16 @@ public class Crystal : MonoBehaviour
 		idChip = this.gameObject.GetInstanceID ();
 		typeChip = SetLevel.chipType (this.gameObject.name);
 
-		int num = SetLevel.getCellInNum (idChip);
-		int num2 = SetLevel.freeCellDown (idChip, 0);
+		int cell = SetLevel.getCellInNum (idChip);
+		int freeCell = SetLevel.freeCellDown (idChip, 0);
 
-		if (num2 != 0) { num = num2; }
+		if (freeCell != 0) { cell = freeCell; }
 
-		if (num != 0) {
-			ChipToCellLocal.Add (num);
-			SetLevel.setGemt (num, typeChip);
+		if (cell != 0) {
+			ChipToCellLocal.Add (cell);
+			SetLevel.setGemt (cell, typeChip);
 
-			chip.gameObject.tag = num.ToString ();
+			chip.gameObject.tag = cell.ToString ();
 			SetLevel.setGemm (int.Parse (chip.gameObject.tag), 1);
 		} else {
 			outField = 1;
@@ -90,26 +90,25 @@ public class Crystal : MonoBehaviour
 		TextMesh ttcn = taskChipNum.GetComponentInChildren<TextMesh> ();
 
 		int cur = SetLevel.getTaskNumCur (1);
-		int num = SetLevel.getTaskNum (1);
-		int viewNum = num - cur;
+		int count = SetLevel.getTaskNum (1);
+		int viewNum = count - cur;
 
-		ttcn.text = cur.ToString () + "/" + num.ToString ();	
+		ttcn.text = cur.ToString () + "/" + count.ToString ();	
 	}
 	
 	void Update()
 	{
 		// for align to screen if start crystal move out of field
 		if (outField == 1) {
-			int num7 = SetLevel.getCellInNum (idChip);
+			int cell = SetLevel.getCellInNum (idChip);
 
-			if (num7 != 0) {
-				Vector3 p = this.transform.position;
-				int num8 = SetLevel.getCellXY (p.x, this.transform.position.y);
-				if (num8 != num7) {
-					ChipToCellLocal.Add (num7);
-					SetLevel.setGemt (num7, typeChip);
+			if (cell != 0) {
+				int cellAtPosition = SetLevel.getCellXY (this.transform.position.x, this.transform.position.y);
+				if (cellAtPosition != cell) {
+					ChipToCellLocal.Add (cell);
+					SetLevel.setGemt (cell, typeChip);
 
-					chip.gameObject.tag = num7.ToString ();
+					chip.gameObject.tag = cell.ToString ();
 					newScale = new Vector3 (0.65f, 0.65f, 0.65f);
 					smoothScaling (); // scale enable true
 
@@ -138,26 +137,26 @@ public class Crystal : MonoBehaviour
 			}
 
 			if (SetLevel.getChipMoveState (idChip) == 1 && activeChip == 0 && cellStartDelay == 0) {
-				int num3 = SetLevel.getCellInNum (idChip);
+				int cell = SetLevel.getCellInNum (idChip);
 
 				// move down
-				int num4 = SetLevel.freeCellDown (idChip, 0);
-				if (num4 != 0) {
+				int cellDown = SetLevel.freeCellDown (idChip, 0);
+				if (cellDown != 0) {
 					direct = 0;
 					activeChip = 1;
 				} else if (checkMoveDown () == 0) {
 					// select random direction left or right
-					int num5 = freeCellLeft (idChip);
-					int num6 = freeCellRight (idChip);
-					if (num5 != 0 && num6 != 0) {
+					int cellLeft = freeCellLeft (idChip);
+					int cellRight = freeCellRight (idChip);
+					if (cellLeft != 0 && cellRight != 0) {
 						direct = UnityEngine.Random.Range (1, 3);
 						activeChip = 1;
 					}
-					if (num5 != 0 && num6 == 0) {
+					if (cellLeft != 0 && cellRight == 0) {
 						direct = 1;
 						activeChip = 1;
 					}
-					if (num5 == 0 && num6 != 0) {
+					if (cellLeft == 0 && cellRight != 0) {
 						direct = 2;
 						activeChip = 1;
 					}
@@ -166,55 +165,55 @@ public class Crystal : MonoBehaviour
 
 			// move down
 			if (activeChip == 1 && direct == 0 && cellStartDelay == 0) {
-				int num16 = SetLevel.getCellInNum (idChip);
-				int num17 = SetLevel.freeCellDown (idChip, 0);
+				int cell = SetLevel.getCellInNum (idChip);
+				int cellDown = SetLevel.freeCellDown (idChip, 0);
 
-				if (num17 != 0) {
-					ChipToCellLocal.Add (num17);
+				if (cellDown != 0) {
+					ChipToCellLocal.Add (cellDown);
 					
-					cellStartDelay = num16;
+					cellStartDelay = cell;
 					Invoke ("gemcFree", 0.04f);
-					SetLevel.setGemc (num17, idChip);
-					SetLevel.setGemt (num17, typeChip);
-					chip.gameObject.tag = num17.ToString ();
+					SetLevel.setGemc (cellDown, idChip);
+					SetLevel.setGemt (cellDown, typeChip);
+					chip.gameObject.tag = cellDown.ToString ();
 				}
 			}
 
 			// move left
 			if (activeChip == 1 && direct == 1 && checkMoveDown () == 0 && cellStartDelay == 0) {
-				int num18 = SetLevel.getCellInNum (idChip);
-				int num19 = freeCellLeft (idChip);
+				int cell = SetLevel.getCellInNum (idChip);
+				int cellLeft = freeCellLeft (idChip);
 
-				if (num19 != 0) {
-					ChipToCellLocal.Add (num19);
+				if (cellLeft != 0) {
+					ChipToCellLocal.Add (cellLeft);
 					
-					cellStartDelay = num18;
-					if (SetLevel.isEntryPoint (num18) == 1) {
+					cellStartDelay = cell;
+					if (SetLevel.isEntryPoint (cell) == 1) {
 						Invoke ("gemcFree", 0.1f);
 					} else {
 						Invoke ("gemcFree", 0.06f);
 					}
-					SetLevel.setGemc (num19, idChip);
-					SetLevel.setGemt (num19, typeChip);
-					chip.gameObject.tag = num19.ToString ();
+					SetLevel.setGemc (cellLeft, idChip);
+					SetLevel.setGemt (cellLeft, typeChip);
+					chip.gameObject.tag = cellLeft.ToString ();
 				}
 			}
 			// move right
 			if (activeChip == 1 && direct == 2 && checkMoveDown () == 0 && cellStartDelay == 0) {
-				int num20 = SetLevel.getCellInNum (idChip);
-				int num21 = freeCellRight (idChip);
-				if (num21 != 0) {
-					ChipToCellLocal.Add (num21);
+				int cell = SetLevel.getCellInNum (idChip);
+				int cellRight = freeCellRight (idChip);
+				if (cellRight != 0) {
+					ChipToCellLocal.Add (cellRight);
 					
-					cellStartDelay = num20;
-					if (SetLevel.isEntryPoint (num20) == 1) {
+					cellStartDelay = cell;
+					if (SetLevel.isEntryPoint (cell) == 1) {
 						Invoke ("gemcFree", 0.1f);
 					} else {
 						Invoke ("gemcFree", 0.06f);
 					}
-					SetLevel.setGemc (num21, idChip);
-					SetLevel.setGemt (num21, typeChip);
-					chip.gameObject.tag = num21.ToString ();
+					SetLevel.setGemc (cellRight, idChip);
+					SetLevel.setGemt (cellRight, typeChip);
+					chip.gameObject.tag = cellRight.ToString ();
 				}
 			}
 
@@ -225,20 +224,20 @@ public class Crystal : MonoBehaviour
 						if (checkMoveDown () == 1) {
 							break;
 						}
-						int num28 = freeCellLeft (idChip);
-						int num29 = freeCellRight (idChip);
-						if (num28 != 0 && num29 == 0) {
+						int cellLeft = freeCellLeft (idChip);
+						int cellRight = freeCellRight (idChip);
+						if (cellLeft != 0 && cellRight == 0) {
 							direct = 1; 
 							break;
 						} else {
-							if (num28 == 0 && num29 != 0) {
+							if (cellLeft == 0 && cellRight != 0) {
 								direct = 2; 
 								break;
 							} else {
-								if (num28 != 0 && num29 != 0) {
+								if (cellLeft != 0 && cellRight != 0) {
 									direct = UnityEngine.Random.Range (1, 3);
 									break;
-								} else if (num28 == 0 && num29 == 0) {
+								} else if (cellLeft == 0 && cellRight == 0) {
 									direct = 0;
 									SetLevel.setChipMoveState (idChip, 0);
 									activeChip = 0;
@@ -248,21 +247,21 @@ public class Crystal : MonoBehaviour
 						}
 					}
 					if (direct == 1) {
-						int num30 = SetLevel.freeCellDown (idChip, 0);
-						if (num30 != 0) {
+						int cellDown = SetLevel.freeCellDown (idChip, 0);
+						if (cellDown != 0) {
 							direct = 0; 
 							break;
 						}
-						if (num30 == 0) {
+						if (cellDown == 0) {
 							if (checkMoveDown () == 1) {
 								break;
 							}
-							int num31 = this.freeCellRight (idChip);
-							if (num31 != 0) {
+							int cellRight = this.freeCellRight (idChip);
+							if (cellRight != 0) {
 								direct = 2; 
 								break;
 							}
-							if (num31 == 0) {
+							if (cellRight == 0) {
 								direct = 0;
 								SetLevel.setChipMoveState (idChip, 0);
 								activeChip = 0;
@@ -271,21 +270,21 @@ public class Crystal : MonoBehaviour
 						}
 					}
 					if (direct == 2) {
-						int num32 = SetLevel.freeCellDown (idChip, 0);
-						if (num32 != 0) {
+						int cellDown = SetLevel.freeCellDown (idChip, 0);
+						if (cellDown != 0) {
 							direct = 0; 
 							break;
 						}
-						if (num32 == 0) {
+						if (cellDown == 0) {
 							if (checkMoveDown () == 1) {
 								break;
 							}
-							int num33 = this.freeCellLeft (idChip);
-							if (num33 != 0) {
+							int cellLeft = this.freeCellLeft (idChip);
+							if (cellLeft != 0) {
 								direct = 1;
 								break;
 							}
-							if (num33 == 0) {
+							if (cellLeft == 0) {
 								direct = 0;
 								SetLevel.setChipMoveState (idChip, 0);
 								activeChip = 0;
@@ -370,112 +369,112 @@ public class Crystal : MonoBehaviour
 
 	int freeCellLeft (int idChip)
 	{
-		int num = 0;
-		int cellInNum = SetLevel.getCellInNum (idChip);
-		int cell_c = SetLevel.getCellColumn (cellInNum);
-		int cell_r = SetLevel.getCellRow (cellInNum);
-		int num4 = 0;
-		int num5 = 0;
-		int num6 = 0;
-		int num7 = 0;
-		int num8 = 0;
-		int num9 = 0;
-		for (int i = cell_c + 1, num3 = cell_r - 1; i <= 9 && num3 >= 1; i++, num3--) {
-			if (SetLevel.getCellState (cellInNum) != 1) {
+		int result = 0;
+		int cell = SetLevel.getCellInNum (idChip);
+		int cell_c = SetLevel.getCellColumn (cell);
+		int cell_r = SetLevel.getCellRow (cell);
+		int diagCell = 0;
+		int aboveDiag = 0;
+		int prevDiag = 0;
+		int belowPrev = 0;
+		int upRightCell = 0;
+		int upRightState = 0;
+		for (int i = cell_c + 1, row = cell_r - 1; i <= 9 && row >= 1; i++, row--) {
+			if (SetLevel.getCellState (cell) != 1) {
 				break;
 			}
-			num4 = SetLevel.getCellRC (num3, i);
-			if (SetLevel.getCellState (num4) != 1) {
+			diagCell = SetLevel.getCellRC (row, i);
+			if (SetLevel.getCellState (diagCell) != 1) {
 				break;
 			}
-			if (SetLevel.getNumInCell (num4) != 0) {
+			if (SetLevel.getNumInCell (diagCell) != 0) {
 				break;
 			}
 			if (this.checkMoveDown () != 0) {
 				break;
 			}
-			num5 = SetLevel.getCellRC (num3 + 1, i);
-			num6 = SetLevel.getCellRC (SetLevel.getCellRow (num4) + 1, SetLevel.getCellColumn (num4) - 1);
-			if (SetLevel.getDb (num6) > 0 && SetLevel.getDb (num5) > 0) {
+			aboveDiag = SetLevel.getCellRC (row + 1, i);
+			prevDiag = SetLevel.getCellRC (SetLevel.getCellRow (diagCell) + 1, SetLevel.getCellColumn (diagCell) - 1);
+			if (SetLevel.getDb (prevDiag) > 0 && SetLevel.getDb (aboveDiag) > 0) {
 				break;
 			}
-			num7 = SetLevel.getDownCell (num6);
-			if (SetLevel.getDb (num5) > 0 && (SetLevel.getLb (num4) > 0 || SetLevel.getRb (num7) > 0)) {
+			belowPrev = SetLevel.getDownCell (prevDiag);
+			if (SetLevel.getDb (aboveDiag) > 0 && (SetLevel.getLb (diagCell) > 0 || SetLevel.getRb (belowPrev) > 0)) {
 				break;
 			}
-			int num10 = SetLevel.getRightCell (num6);
-			if ((SetLevel.getRb (num6) > 0 || SetLevel.getLb (num10) > 0 || SetLevel.getCellState (num10) != 1) && (SetLevel.getRb (num7) > 0 || SetLevel.getLb (num4) > 0)) {
+			int rightOfPrev = SetLevel.getRightCell (prevDiag);
+			if ((SetLevel.getRb (prevDiag) > 0 || SetLevel.getLb (rightOfPrev) > 0 || SetLevel.getCellState (rightOfPrev) != 1) && (SetLevel.getRb (belowPrev) > 0 || SetLevel.getLb (diagCell) > 0)) {
 				break;
 			}
-			if (this.alterFill (num4) == 1) {
+			if (this.alterFill (diagCell) == 1) {
 				break;
 			}
-			num8 = SetLevel.getCellRC (num3 + 1, i + 1);
-			num9 = SetLevel.getCellState (num8);
-			if (num9 == 1 && i > 5) {
-				int downCell2 = SetLevel.getDownCell (num8);
-				if (this.alterFill (num8) == 1 && SetLevel.getDb (num8) == 0 && SetLevel.getRb (num4) == 0 && SetLevel.getLb (downCell2) == 0) {
+			upRightCell = SetLevel.getCellRC (row + 1, i + 1);
+			upRightState = SetLevel.getCellState (upRightCell);
+			if (upRightState == 1 && i > 5) {
+				int belowUpRight = SetLevel.getDownCell (upRightCell);
+				if (this.alterFill (upRightCell) == 1 && SetLevel.getDb (upRightCell) == 0 && SetLevel.getRb (diagCell) == 0 && SetLevel.getLb (belowUpRight) == 0) {
 					break;
 				}
 			}
-			num = num4;
+			result = diagCell;
 		}
 
-		return num;
+		return result;
 	}
 
 	int freeCellRight (int idChip)
 	{
 		int result = 0;
-		int cellInNum = SetLevel.getCellInNum (idChip);
-		int cell_c = SetLevel.getCellColumn (cellInNum);
-		int cell_r = SetLevel.getCellRow (cellInNum);
-		int num4 = 0;
-		int num5 = 0;
-		int num6 = 0;
-		int num7 = 0;
-		int num8 = 0;
-		int num9 = 0;
-		for (int i = cell_c - 1, num3 = cell_r - 1; i >= 1 && num3 >= 1; i--, num3--) {
-			if (SetLevel.getCellState (cellInNum) != 1) {
+		int cell = SetLevel.getCellInNum (idChip);
+		int cell_c = SetLevel.getCellColumn (cell);
+		int cell_r = SetLevel.getCellRow (cell);
+		int prevDiag = 0;
+		int belowPrev = 0;
+		int diagCell = 0;
+		int aboveDiag = 0;
+		int upLeftCell = 0;
+		int upLeftState = 0;
+		for (int i = cell_c - 1, row = cell_r - 1; i >= 1 && row >= 1; i--, row--) {
+			if (SetLevel.getCellState (cell) != 1) {
 				break;
 			}
-			num6 = SetLevel.getCellRC (num3, i);
-			if (SetLevel.getCellState (num6) != 1) {
+			diagCell = SetLevel.getCellRC (row, i);
+			if (SetLevel.getCellState (diagCell) != 1) {
 				break;
 			}
-			if (SetLevel.getNumInCell (num6) != 0) {
+			if (SetLevel.getNumInCell (diagCell) != 0) {
 				break;
 			}
 			if (this.checkMoveDown () != 0) {
 				break;
 			}
-			num4 = SetLevel.getCellRC (SetLevel.getCellRow (num6) + 1, SetLevel.getCellColumn (num6) + 1);
-			num7 = SetLevel.getCellRC (num3 + 1, i);
-			if (SetLevel.getDb (num4) > 0 && SetLevel.getDb (num7) > 0) {
+			prevDiag = SetLevel.getCellRC (SetLevel.getCellRow (diagCell) + 1, SetLevel.getCellColumn (diagCell) + 1);
+			aboveDiag = SetLevel.getCellRC (row + 1, i);
+			if (SetLevel.getDb (prevDiag) > 0 && SetLevel.getDb (aboveDiag) > 0) {
 				break;
 			}
-			num5 = SetLevel.getDownCell (num4);
-			if (SetLevel.getDb (num7) > 0 && (SetLevel.getRb (num6) > 0 || SetLevel.getLb (num5) > 0)) {
+			belowPrev = SetLevel.getDownCell (prevDiag);
+			if (SetLevel.getDb (aboveDiag) > 0 && (SetLevel.getRb (diagCell) > 0 || SetLevel.getLb (belowPrev) > 0)) {
 				break;
 			}
-			int num10 = SetLevel.getLeftCell (num4);
-			if ((SetLevel.getLb (num4) > 0 || SetLevel.getRb (num10) > 0 || SetLevel.getCellState (num10) != 1) && (SetLevel.getLb (num5) > 0 || SetLevel.getRb (num6) > 0)) {
+			int leftOfPrev = SetLevel.getLeftCell (prevDiag);
+			if ((SetLevel.getLb (prevDiag) > 0 || SetLevel.getRb (leftOfPrev) > 0 || SetLevel.getCellState (leftOfPrev) != 1) && (SetLevel.getLb (belowPrev) > 0 || SetLevel.getRb (diagCell) > 0)) {
 				break;
 			}
-			if (this.alterFill (num6) == 1) {
+			if (this.alterFill (diagCell) == 1) {
 				break;
 			}
-			num8 = SetLevel.getCellRC (num3 + 1, i - 1);
-			num9 = SetLevel.getCellState (num8);
-			if (num9 == 1 && i <= 5) {
-				int downCell2 = SetLevel.getDownCell (num8);
+			upLeftCell = SetLevel.getCellRC (row + 1, i - 1);
+			upLeftState = SetLevel.getCellState (upLeftCell);
+			if (upLeftState == 1 && i <= 5) {
+				int belowUpLeft = SetLevel.getDownCell (upLeftCell);
 
-				if (this.alterFill (num8) == 1 && SetLevel.getDb (num8) == 0 && SetLevel.getLb (num6) == 0 && SetLevel.getRb (downCell2) == 0) {
+				if (this.alterFill (upLeftCell) == 1 && SetLevel.getDb (upLeftCell) == 0 && SetLevel.getLb (diagCell) == 0 && SetLevel.getRb (belowUpLeft) == 0) {
 					break;
 				}
 			}
-			result = num6;
+			result = diagCell;
 		}
 		return result;
 	}
@@ -485,26 +484,26 @@ public class Crystal : MonoBehaviour
 		int result = 1;
 		int cell_r = SetLevel.getCellRow (cell);
 		int cell_c = SetLevel.getCellColumn (cell);
-		int cellRC = SetLevel.getCellRC (cell_r + 1, cell_c);
-		int cellState = SetLevel.getCellState (cellRC);
-		if ((cellState != 1 && cellState != 0) || SetLevel.getDb (cellRC) > 0 || SetLevel.getUb (cell) > 0) {
+		int upCell = SetLevel.getCellRC (cell_r + 1, cell_c);
+		int upState = SetLevel.getCellState (upCell);
+		if ((upState != 1 && upState != 0) || SetLevel.getDb (upCell) > 0 || SetLevel.getUb (cell) > 0) {
 
 			result = 0;
 		} else {
 			for (int i = cell_r + 1; i < 9; i++) {
-				int cellRC2 = SetLevel.getCellRC (i, cell_c);
-				int cellState2 = SetLevel.getCellState (cellRC2);
-				if (cellState2 != 1 && cellState2 != 0) {
-					int cellRC3 = SetLevel.getCellRC (i, cell_c - 1);
-					int cellRC4 = SetLevel.getCellRC (i, cell_c + 1);
-					if (SetLevel.getCellState (cellRC3) != 1 && SetLevel.getCellState (cellRC4) != 1) {
+				int columnCell = SetLevel.getCellRC (i, cell_c);
+				int columnState = SetLevel.getCellState (columnCell);
+				if (columnState != 1 && columnState != 0) {
+					int leftCell = SetLevel.getCellRC (i, cell_c - 1);
+					int rightCell = SetLevel.getCellRC (i, cell_c + 1);
+					if (SetLevel.getCellState (leftCell) != 1 && SetLevel.getCellState (rightCell) != 1) {
 						result = 0;
 					}
 					break;
 				} else {
-					int cellRC5 = SetLevel.getCellRC (i + 1, cell_c - 1);
-					int cellRC6 = SetLevel.getCellRC (i + 1, cell_c + 1);
-					if ((SetLevel.getNumInCell (cellRC5) != 0 && SetLevel.getCellState (cellRC5) == 1) || (SetLevel.getNumInCell (cellRC6) != 0 && SetLevel.getCellState (cellRC6) == 1)) {
+					int upLeftCell = SetLevel.getCellRC (i + 1, cell_c - 1);
+					int upRightCell = SetLevel.getCellRC (i + 1, cell_c + 1);
+					if ((SetLevel.getNumInCell (upLeftCell) != 0 && SetLevel.getCellState (upLeftCell) == 1) || (SetLevel.getNumInCell (upRightCell) != 0 && SetLevel.getCellState (upRightCell) == 1)) {
 						break;
 					}
 				}
@@ -528,11 +527,11 @@ public class Crystal : MonoBehaviour
 
 	int checkChipMoveCellLocal ()
 	{
-		int num = 0;
+		int result = 0;
 		if (ChipToCellLocal.Count > 0) {
-			num = 1;
+			result = 1;
 		}
-		return num;
+		return result;
 	}
 	
 	int getChipMoveFromCellLocal ()
@@ -558,14 +557,14 @@ public class Crystal : MonoBehaviour
 	int checkMoveDown ()
 	{
 		int result = 0;
-		int cellInNum = SetLevel.getCellInNum (idChip);
-		int cell_r = SetLevel.getCellRow (cellInNum);
-		int cell_c = SetLevel.getCellColumn (cellInNum);
-		int cellRC = SetLevel.getCellRC (cell_r - 1, cell_c);
-		if (SetLevel.getCellState (cellInNum) == 1 && SetLevel.getCellState (cellRC) == 1 && SetLevel.getNumInCell (cellRC) == 0) {
+		int cell = SetLevel.getCellInNum (idChip);
+		int cell_r = SetLevel.getCellRow (cell);
+		int cell_c = SetLevel.getCellColumn (cell);
+		int downCell = SetLevel.getCellRC (cell_r - 1, cell_c);
+		if (SetLevel.getCellState (cell) == 1 && SetLevel.getCellState (downCell) == 1 && SetLevel.getNumInCell (downCell) == 0) {
 			result = 1;
 		}
-		if (SetLevel.getDb (cellInNum) > 0 || SetLevel.getUb (cellRC) > 0) {
+		if (SetLevel.getDb (cell) > 0 || SetLevel.getUb (downCell) > 0) {
 			result = 0;
 		}
 		return result;
