@@ -21,59 +21,59 @@ public class Energy : MonoBehaviour
 	
 	void setEnergyText ()
 	{
-		int num = SetGame.getEnergyCount ();
-		textenergy.text = num.ToString ();
-		if (num >= 5) {
+		int count = SetGame.getEnergyCount ();
+		textenergy.text = count.ToString ();
+		if (count >= 5) {
 			texttimer.text = "Full";
 		} else {
 			System.TimeSpan ts = DateTime.Now - DateTime.Parse (SetGame.getEnergyDate());
-			int num2 = ts.Days * 24 + ts.Hours;
-			int num3 = ts.Minutes;
-			int num4 = ts.Seconds;
-			int num5 = 0 - num2;
-			int num6 = 59 - num3;
-			int num7 = 59 - num4;
+			int hours = ts.Days * 24 + ts.Hours;
+			int minutes = ts.Minutes;
+			int seconds = ts.Seconds;
+			int hoursLeft = 0 - hours;
+			int minutesLeft = 59 - minutes;
+			int secondsLeft = 59 - seconds;
 
-			if (num + num2 >= 5) {
-				SetGame.setEnergyCount (5 - num);
+			if (count + hours >= 5) {
+				SetGame.setEnergyCount (5 - count);
 				SetGame.setEnergyDate ();
 			} else {
-					if (num2 != 0) {
-					SetGame.setEnergyCount (num2);
+					if (hours != 0) {
+					SetGame.setEnergyCount (hours);
 					SetGame.setEnergyDate ();
 				}
 			}
 			
-			string text;
-			if (num5 < 10) {
-				text = "0" + num5.ToString();
+			string hoursText;
+			if (hoursLeft < 10) {
+				hoursText = "0" + hoursLeft.ToString();
 			} else {
-				text = num5.ToString();
+				hoursText = hoursLeft.ToString();
 			}
-			string text2;
-			if (num6 < 10) {
-				text2 = "0" + num6.ToString();
+			string minutesText;
+			if (minutesLeft < 10) {
+				minutesText = "0" + minutesLeft.ToString();
 			} else {
-				text2 = num6.ToString();
+				minutesText = minutesLeft.ToString();
 			}
-			string text3;
-			if (num7 < 10) {
-				text3 = "0" + num7.ToString();
+			string secondsText;
+			if (secondsLeft < 10) {
+				secondsText = "0" + secondsLeft.ToString();
 			} else {
-				text3 = num7.ToString();
+				secondsText = secondsLeft.ToString();
 			}
-			if (num5 >= 0 & num6 >= 0 & num7 >= 0) {
+			if (hoursLeft >= 0 & minutesLeft >= 0 & secondsLeft >= 0) {
 				texttimer.text = string.Concat(new string[]
 				                               {
-					text,
+					hoursText,
 					":",
-					text2,
+					minutesText,
 					":",
-					text3
+					secondsText
 				});
 			}
 			
-			if (num5 == 0 & num6 == 0 & num7 == 0) {
+			if (hoursLeft == 0 & minutesLeft == 0 & secondsLeft == 0) {
 				SetGame.setEnergyCount (1);
 				SetGame.setEnergyDate ();
 			}
