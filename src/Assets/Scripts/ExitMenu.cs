@@ -15,11 +15,11 @@ public class ExitMenu : MonoBehaviour
 	{
 		if (SetLevel.touchEvent() == true) {
 			if (Physics.Raycast(SetLevel.getRayEnd (Camera.main), out hit, Mathf.Infinity, layerMask)) {
-				string text = hit.collider.tag;
-				if (text.Contains ("exit_close")) {
+				string tag = hit.collider.tag;
+				if (tag.Contains ("exit_close")) {
 					Destroy (this.gameObject);
 				}
-				if (text.Contains ("exit_exit")) {
+				if (tag.Contains ("exit_exit")) {
 					SetGame.setStateMove(0);
 					if(SetGame.getStateGame() != 6){
 						SetGame.setStateGame (0);

@@ -14,8 +14,8 @@ public class FailedMenu : MonoBehaviour
 
 		int roundNum = SetGame.getRoundNum ();
 		GameObject textFailed = GameObject.Find ("textFailed1");
-		TextMesh t3 = (textFailed.GetComponent (typeof(TextMesh)) as TextMesh);
-		t3.text = "Level " + roundNum;
+		TextMesh textFailedMesh = (textFailed.GetComponent (typeof(TextMesh)) as TextMesh);
+		textFailedMesh.text = "Level " + roundNum;
 	}
 
 	void showLeadboltAds()
@@ -44,13 +44,13 @@ public class FailedMenu : MonoBehaviour
 	{
 		if (SetLevel.touchEvent() == true) {
 			if (Physics.Raycast(SetLevel.getRayBegan (Camera.main), out hit)) {
-				string text = hit.collider.tag;
-				if (text.Contains ("failed_close")) {
+				string tag = hit.collider.tag;
+				if (tag.Contains ("failed_close")) {
 					showLeadboltAds();
 					SetGame.setStateGame (0);
 					Application.LoadLevel ("Menu");
 				}
-				if (text.Contains ("try_again")) {
+				if (tag.Contains ("try_again")) {
 					showLeadboltAds();
 					SetGame.setStateGame (6);
 					Application.LoadLevel ("Menu");
@@ -63,26 +63,26 @@ public class FailedMenu : MonoBehaviour
 		int taskCount = SetLevel.getTaskCount ();
 		for (int i = 1; i <= taskCount; i++) {
 			int typeIndex = this.chipIndexTask(i);
-			float num2 = this.chipTaskX(taskCount, i);
+			float taskX = this.chipTaskX(taskCount, i);
 			
-			Vector3 position = new Vector3(num2, -1.9f, -4f);
+			Vector3 position = new Vector3(taskX, -1.9f, -4f);
 			
 			GameObject ctcChipCount = (UnityEngine.Object.Instantiate(chips[typeIndex], position, UnityEngine.Quaternion.identity) as GameObject);
 			ctcChipCount.gameObject.tag = "ftaskchip" + i.ToString();
 
-			Vector3 p = new Vector3(num2 - 0.1f, -2.2f, -4f);
+			Vector3 textPosition = new Vector3(taskX - 0.1f, -2.2f, -4f);
 			
-			GameObject ctcTextCount = (UnityEngine.Object.Instantiate(taskText, p, UnityEngine.Quaternion.identity) as GameObject);
+			GameObject ctcTextCount = (UnityEngine.Object.Instantiate(taskText, textPosition, UnityEngine.Quaternion.identity) as GameObject);
 			ctcTextCount.gameObject.tag = "ftaskchipnum" + i.ToString();
 			
 			TextMesh ctcTextCountMesh = (ctcTextCount.GetComponent (typeof(TextMesh)) as TextMesh);
 
-			int num3 = SetLevel.getTaskNumCur (i);
-			int num4 = SetLevel.getTaskNum (i);
+			int countCur = SetLevel.getTaskNumCur (i);
+			int count = SetLevel.getTaskNum (i);
 			
-			if (SetLevel.getTaskType (i) == 1){ num3 = SetLevel.getScoreCur();}
+			if (SetLevel.getTaskType (i) == 1){ countCur = SetLevel.getScoreCur();}
 
-			ctcTextCountMesh.text = num3.ToString () + "/" + num4.ToString ();
+			ctcTextCountMesh.text = countCur.ToString () + "/" + count.ToString ();
 				
 		}
 	}
