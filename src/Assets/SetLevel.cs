@@ -153,11 +153,11 @@ public partial class SetLevel {
 	}
 	
 	
-	public static void addCrystal(int sort)
+	public static void addCrystal(int cell)
 	{
-		if (!crystal.Contains(sort))
+		if (!crystal.Contains(cell))
 		{
-			crystal.Add(sort);
+			crystal.Add(cell);
 		}
 	}
 	public static int checkInCrystal(int cell)
@@ -809,7 +809,7 @@ public partial class SetLevel {
 		}
 	}
 	
-	public static void setGemcHist(int cell, int num)
+	public static void setGemtHist(int cell, int num)
 	{
 		gemthist[cell] = num;
 	}

@@ -150,7 +150,7 @@ public partial class SetLevel
     public static int checkInOp(int cell)
     {
         int out1 = 0;
-        for (int k = 1; k <= 9; k++)
+        for (int k = 1; k <= countColumns; k++)
         {
             if (op[k] == cell) out1 = 1;
         }
