@@ -91,8 +91,8 @@ public class MoveChips : MonoBehaviour {
 			if ((wrap_mode == 1) && (SetLevel.checkFinishWrap () == 1)) {
 				SetLevel.setGemm (int.Parse (chip.gameObject.tag), 0);
 				GameObject addChip = Instantiate (chips [0], transform.position, transform.rotation) as GameObject;
-				int idChip = addChip.gameObject.GetInstanceID ();
-				SetLevel.setGemc (cell_cur, idChip);
+				int addChipId = addChip.gameObject.GetInstanceID ();
+				SetLevel.setGemc (cell_cur, addChipId);
 				Destroy (gameObject);
 			}
 			
@@ -296,30 +296,30 @@ public class MoveChips : MonoBehaviour {
 		int cell = SetLevel.getCellInNum(idChip);
 		int column = SetLevel.getCellColumn (cell);
 		int row = SetLevel.getCellRow (cell);
-		int temp;
-		int temp2;
-		int temp3;
-		int wallDown;
-		int tempState;
+		int diagCell;
+		int aboveDiag;
+		int prevDiag;
+		int belowPrev;
+		int upRightState;
 		for (int col = column + 1, rw = row - 1; (col <= 9) && (rw >= 1); col++, rw--) {
 			if(SetLevel.getCellState (cell) != 1) { break;}
-			temp = SetLevel.getCellRC (rw, col);	if(SetLevel.getCellState (temp) != 1) {	break;}	if(SetLevel.getNumInCell (temp) != 0) { break;}
+			diagCell = SetLevel.getCellRC (rw, col);	if(SetLevel.getCellState (diagCell) != 1) {	break;}	if(SetLevel.getNumInCell (diagCell) != 0) { break;}
 			if (checkMoveDown () != 0) { break;	}
-			temp2 = SetLevel.getCellRC (rw + 1, col);
-			temp3 = SetLevel.getCellRC (SetLevel.getCellRow(temp) + 1, SetLevel.getCellColumn(temp) - 1);
-			if ((SetLevel.getDb(temp3) > 0) && (SetLevel.getDb(temp2) > 0)) { break; }
-			wallDown = SetLevel.getDownCell (temp3);
-			if (((SetLevel.getDb(temp2) > 0) && ((SetLevel.getLb(temp) > 0) || (SetLevel.getRb(wallDown) > 0)))) { break;}
-			int temp3Right = SetLevel.getRightCell(temp3);
-			if (((SetLevel.getRb(temp3) > 0) || (SetLevel.getLb(temp3Right) > 0) || (SetLevel.getCellState (temp3Right) != 1)) &&  ((SetLevel.getRb(wallDown) > 0) || (SetLevel.getLb(temp) > 0))) { break; }
-			if (alterFill(temp) == 1) {break;}
-			int temp4 = SetLevel.getCellRC (rw + 1, col + 1);
-			tempState = SetLevel.getCellState(temp4);
-			if ((tempState == 1) && (col > 5)) {
-				int wallDown2 = SetLevel.getDownCell(temp4);
-				if ((alterFill(temp4) == 1) &&  (SetLevel.getDb(temp4) == 0) && (SetLevel.getRb(temp) == 0) && (SetLevel.getLb(wallDown2) == 0)) {break;}
+			aboveDiag = SetLevel.getCellRC (rw + 1, col);
+			prevDiag = SetLevel.getCellRC (SetLevel.getCellRow(diagCell) + 1, SetLevel.getCellColumn(diagCell) - 1);
+			if ((SetLevel.getDb(prevDiag) > 0) && (SetLevel.getDb(aboveDiag) > 0)) { break; }
+			belowPrev = SetLevel.getDownCell (prevDiag);
+			if (((SetLevel.getDb(aboveDiag) > 0) && ((SetLevel.getLb(diagCell) > 0) || (SetLevel.getRb(belowPrev) > 0)))) { break;}
+			int rightOfPrev = SetLevel.getRightCell(prevDiag);
+			if (((SetLevel.getRb(prevDiag) > 0) || (SetLevel.getLb(rightOfPrev) > 0) || (SetLevel.getCellState (rightOfPrev) != 1)) &&  ((SetLevel.getRb(belowPrev) > 0) || (SetLevel.getLb(diagCell) > 0))) { break; }
+			if (alterFill(diagCell) == 1) {break;}
+			int upRightCell = SetLevel.getCellRC (rw + 1, col + 1);
+			upRightState = SetLevel.getCellState(upRightCell);
+			if ((upRightState == 1) && (col > 5)) {
+				int belowUpRight = SetLevel.getDownCell(upRightCell);
+				if ((alterFill(upRightCell) == 1) &&  (SetLevel.getDb(upRightCell) == 0) && (SetLevel.getRb(diagCell) == 0) && (SetLevel.getLb(belowUpRight) == 0)) {break;}
 			}
-			res = temp;
+			res = diagCell;
 		}
 		return res;
 	}
@@ -329,31 +329,31 @@ public class MoveChips : MonoBehaviour {
 		int cell = SetLevel.getCellInNum(idChip);
 		int column = SetLevel.getCellColumn (cell);
 		int row = SetLevel.getCellRow (cell);
-		int temp;
-		int temp2;
-		int temp3;
-		int wallDown;
-		int tempState;
+		int prevDiag;
+		int diagCell;
+		int aboveDiag;
+		int belowPrev;
+		int upLeftState;
 		for (int col = column - 1, rw = row - 1; (col >= 1) && (rw >= 1); col--, rw--) {
 			if(SetLevel.getCellState (cell) != 1) { break;}
-			temp2 = SetLevel.getCellRC (rw, col);	if(SetLevel.getCellState (temp2) != 1) {	break;}
-			if(SetLevel.getNumInCell (temp2) != 0) { break;}
+			diagCell = SetLevel.getCellRC (rw, col);	if(SetLevel.getCellState (diagCell) != 1) {	break;}
+			if(SetLevel.getNumInCell (diagCell) != 0) { break;}
 			if (checkMoveDown () != 0) { break;	}
-			temp = SetLevel.getCellRC (SetLevel.getCellRow(temp2) + 1, SetLevel.getCellColumn(temp2) + 1);
-			temp3 = SetLevel.getCellRC (rw + 1, col);
-			if ((SetLevel.getDb(temp) > 0) && (SetLevel.getDb(temp3) > 0)) { break; }
-			wallDown = SetLevel.getDownCell (temp);
-			if (((SetLevel.getDb(temp3) > 0) && ((SetLevel.getRb(temp2) > 0) || (SetLevel.getLb(wallDown) > 0)))) {	break; }
-			int tempLeft = SetLevel.getLeftCell(temp);
-			if (((SetLevel.getLb(temp) > 0) || (SetLevel.getRb(tempLeft) > 0) || (SetLevel.getCellState (tempLeft) != 1)) &&  ((SetLevel.getLb(wallDown) > 0) || (SetLevel.getRb(temp2) > 0))) { break; }
-			if (alterFill(temp2) == 1) {break;}
-			int temp4 = SetLevel.getCellRC (rw + 1, col - 1);
-			tempState = SetLevel.getCellState(temp4);
-			if ((tempState == 1) && (col <= 5)) {
-				int wallDown2 = SetLevel.getDownCell(temp4);
-				if ((alterFill(temp4) == 1) && (SetLevel.getDb(temp4) == 0) && (SetLevel.getLb(temp2) == 0) && (SetLevel.getRb(wallDown2) == 0)) {break;}
+			prevDiag = SetLevel.getCellRC (SetLevel.getCellRow(diagCell) + 1, SetLevel.getCellColumn(diagCell) + 1);
+			aboveDiag = SetLevel.getCellRC (rw + 1, col);
+			if ((SetLevel.getDb(prevDiag) > 0) && (SetLevel.getDb(aboveDiag) > 0)) { break; }
+			belowPrev = SetLevel.getDownCell (prevDiag);
+			if (((SetLevel.getDb(aboveDiag) > 0) && ((SetLevel.getRb(diagCell) > 0) || (SetLevel.getLb(belowPrev) > 0)))) {	break; }
+			int leftOfPrev = SetLevel.getLeftCell(prevDiag);
+			if (((SetLevel.getLb(prevDiag) > 0) || (SetLevel.getRb(leftOfPrev) > 0) || (SetLevel.getCellState (leftOfPrev) != 1)) &&  ((SetLevel.getLb(belowPrev) > 0) || (SetLevel.getRb(diagCell) > 0))) { break; }
+			if (alterFill(diagCell) == 1) {break;}
+			int upLeftCell = SetLevel.getCellRC (rw + 1, col - 1);
+			upLeftState = SetLevel.getCellState(upLeftCell);
+			if ((upLeftState == 1) && (col <= 5)) {
+				int belowUpLeft = SetLevel.getDownCell(upLeftCell);
+				if ((alterFill(upLeftCell) == 1) && (SetLevel.getDb(upLeftCell) == 0) && (SetLevel.getLb(diagCell) == 0) && (SetLevel.getRb(belowUpLeft) == 0)) {break;}
 			}
-			res = temp2;
+			res = diagCell;
 		}
 		return res;
 	}
